@@ -1,0 +1,133 @@
+using System;
+
+
+namespace BraviNix
+{
+    /// <summary>
+    /// Attribute parsers that fall back to the given default instead of throwing.
+    /// </summary>
+    public struct NoExcptionParse
+    {
+		/// <summary>
+		/// A value that passes isNumeric but not int.Parse, such as "1.5" or a number beyond the
+		/// int range, still throws here.
+		/// </summary>
+		public int Parse(string str, int def)
+		{
+			int ret = def;
+			if(isNumeric(str))
+			{
+				ret = int.Parse(str);
+			}
+			return ret;
+		}
+
+		/// <summary>
+		/// Matches "true"/"false" in any case, treats "0" as false and any other numeric text as
+		/// true; everything else keeps the default.
+		/// </summary>
+		public bool Parse(string str, bool def)
+		{
+			bool ret = def;
+            string s = str.ToLower();
+			if (s=="true")
+			{
+				ret = true;
+            }
+            else if (s == "false")
+            {
+                ret = false;
+            }
+            else if (s == "0")
+            {
+                ret = false;
+            }
+            else if (isNumeric(str))
+            {
+                ret = true;
+			}
+			return ret;
+		}
+
+		public uint Parse(string str, uint def)
+		{
+			uint ret = def;
+			if(isNumeric(str))
+			{
+				ret = uint.Parse(str);
+			}
+			return ret;
+		}
+
+		public float Parse(string str, float def)
+		{
+			float ret = def;
+			if(isNumeric(str))
+			{
+				ret = float.Parse(str);
+			}
+			return ret;
+		}
+
+		public double Parse(string str, double def)
+		{
+			double ret = def;
+			if(isNumeric(str))
+			{
+				ret = double.Parse(str);
+			}
+			return ret;
+		}
+
+		public short Parse(string str, short def)
+		{
+			short ret = def;
+			if(isNumeric(str))
+			{
+				ret = short.Parse(str);
+			}
+			return ret;
+		}
+
+		public ushort Parse(string str, ushort def)
+		{
+			ushort ret = def;
+			if(isNumeric(str))
+			{
+				ret = ushort.Parse(str);
+			}
+			return ret;
+		}
+
+		public long Parse(string str, long def)
+		{
+			long ret = def;
+			if(isNumeric(str))
+			{
+				ret = long.Parse(str);
+			}
+			return ret;
+		}
+
+		/// <summary>
+		/// True if any of the numeric types accepts the text, so an integer parser can be reached
+		/// with a fractional or overflowing string.
+		/// </summary>
+		private bool isNumeric(string val)
+		{
+			byte a;
+			short b;
+			int c;
+			long d;
+			float e;
+			double f;
+
+			return byte.TryParse(val, out a) ||
+				   short.TryParse(val, out b) ||
+				   int.TryParse(val, out c) ||
+				   long.TryParse(val, out d) ||
+				   float.TryParse(val, out e) ||
+				   double.TryParse(val, out f);
+		}
+	}
+}
