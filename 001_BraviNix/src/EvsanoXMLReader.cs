@@ -1150,20 +1150,4 @@ namespace BraviNix
             return m_document;
         }
     }
-
-    /// <summary>
-    /// Writes one console line, indented by two dashes per level. For example, level 3 with "x"
-    /// prints "------x". Level 0 or a negative level prints the text alone.
-    /// </summary>
-    public static class DumpHelper
-    {
-        public static void dump(int level, string str)
-        {
-            for(int i=0; i<level; ++i)
-            {
-                System.Console.Write("--");
-            }
-            System.Console.WriteLine(str);
-        }
-    }
 }

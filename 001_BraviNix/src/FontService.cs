@@ -112,7 +112,7 @@ namespace BraviNix
                     {
                         // Splits on every '=', so only the text up to a second '=' becomes the
                         // alias; lines without '=' are ignored.
-                        String[] nameValue = strLine.Split("=", StringSplitOptions.None);
+                        String[] nameValue = strLine.Split(new[] { "=" }, StringSplitOptions.None);
 
                         if (nameValue.Length > 1)
                         {

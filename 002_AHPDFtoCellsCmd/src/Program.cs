@@ -695,7 +695,7 @@ namespace AHPDFtoCellsCmd
         private static string GetProcessPath()
         {
             Process mainProcessObj = Process.GetCurrentProcess();
-            string mainPath = mainProcessObj.MainModule.FileName;
+            string mainPath = System.Reflection.Assembly.GetEntryAssembly().Location;
             return mainPath.Substring(0, mainPath.Length - Constants.CommandName.Length);
         }
     }

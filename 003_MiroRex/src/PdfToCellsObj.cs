@@ -1,4 +1,3 @@
-using PdfTkNet70;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;

@@ -1013,7 +1013,7 @@ namespace Pdf2XlsxConverter
 
         private String DeleateCommaPercent(String src, ref Boolean existBrackets)
         {
-            String dist = new String("");
+            String dist = "";
             for (int counter = 0; counter < src.Length; counter++)
             {
                 // Spaces, thousands separators, percent signs, brackets and currency marks are

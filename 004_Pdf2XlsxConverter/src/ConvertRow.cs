@@ -7,7 +7,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 
 using BraviNix;
-using ValtaTor;
 
 namespace Pdf2XlsxConverter
 {

@@ -5,7 +5,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using P = ZalnorelAH.Service.FunctionalTool.Document;
+using P = Pdf2XlsxConverter;
 using Text = DocumentFormat.OpenXml.Drawing.Text;
 
 namespace Pdf2XlsxConverter

@@ -1,4 +1,4 @@
-using TblBraviNix;
+using BraviNix;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Office2019.Excel;
 using DocumentFormat.OpenXml.Packaging;

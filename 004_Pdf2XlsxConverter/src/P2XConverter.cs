@@ -1,4 +1,4 @@
-using TblBraviNix;
+using BraviNix;
 
 namespace Pdf2XlsxConverter
 {
