@@ -29,11 +29,11 @@ namespace MiroRex
                     Environment.SetEnvironmentVariable(Constants.FdbPath, home, EnvironmentVariableTarget.Process);
                 }
 
-                // Adds a trailing backslash so TempDir + prefix + "_catalog.xml" lands inside the
-                // folder: "C:\w" becomes "C:\w\". An empty TempDir stays empty.
-                if ((TempDir.Length != 0) && TempDir.Substring((TempDir.Length - 1), 1) != "\\")
+                // Adds a trailing separator so TempDir + prefix + "_catalog.xml" lands inside the
+                // folder: "C:\w" becomes "C:\w\" on Windows. An empty TempDir stays empty.
+                if ((TempDir.Length != 0) && TempDir[TempDir.Length - 1] != Path.DirectorySeparatorChar)
                 {
-                    TempDir += "\\";
+                    TempDir += Path.DirectorySeparatorChar;
                 }
                 DirectoryInfo tmpDir = new DirectoryInfo(TempDir);
 

@@ -71,14 +71,14 @@ namespace Pdf2XlsxConverter
         }
 
         /// <summary>
-        /// Resolves a content href against the catalog's folder with a backslash separator; when
-        /// the path has no parent the result begins with the backslash.
+        /// Resolves a content href against the catalog's folder with the platform's separator; when
+        /// the path has no parent the result begins with the separator.
         /// </summary>
         public string GetCatalogContentPath(string herf)
         {
             System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(this.XMLCatalogPath);
             string s = dir.Parent?.ToString();
-            return s + @"\" + herf;
+            return s + System.IO.Path.DirectorySeparatorChar + herf;
         }
 
         public EvsanoDocument GetDocument()

@@ -759,7 +759,7 @@ namespace Pdf2XlsxConverter
         /// <returns>小数点第2位が切り捨て＋1された行の高さ</returns>
         public static double AdjustHeightValue(double height)
         {
-            return (int)(height * 100) / 100 + 1;
+            return (int)(height * 100) / 100.0 + 1;
         }
 
         /// <summary>
