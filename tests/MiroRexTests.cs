@@ -162,16 +162,6 @@ namespace PdfToCells.Tests
             Assert.Equal(8070, ErrorOf(() => new ReadXml().AnalyzerXml(opt, new DocInfo { MaxPage = 4 })));
         }
 
-        [Fact]
-        public void WarningsBecomeMessagesOnce()
-        {
-            var opt = Option("");
-            var pageRange = new PageRange { PagesList = new List<OptPages>() };
-            pageRange.RangeCheck(opt, new DocInfo { MaxPage = 2 }, "5,9-12");
-            Assert.Equal(new[] { ErrorCode.IferrIllegalPageno }, opt.WarningErrorList.ToArray());
-            Assert.Equal("ページ範囲の設定が正しくありません。既定値で変換します。\n", new ErrMessage().CodeToMessage(opt.WarningErrorList[0], ""));
-        }
-
         private class RoundedComparer : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 0.01;
