@@ -264,8 +264,8 @@ namespace TblAHPDFXXML11Engine
             {
                 font = font.Substring(0, cut);
             }
-            bool bold = (letter.Font?.IsBold ?? false) || suffix.Contains("Bold");
-            bool italic = (letter.Font?.IsItalic ?? false) || suffix.Contains("Italic") || suffix.Contains("Oblique");
+            bool bold = (letter.FontDetails?.IsBold ?? false) || suffix.Contains("Bold");
+            bool italic = (letter.FontDetails?.IsItalic ?? false) || suffix.Contains("Italic") || suffix.Contains("Oblique");
             var (r, g, b) = letter.Color?.ToRGBValues() ?? (0, 0, 0);
             string rgb = string.Format("#{0:X2}{1:X2}{2:X2}", (int)Math.Round(r * 255), (int)Math.Round(g * 255), (int)Math.Round(b * 255));
             if (options.ChangeWhite && rgb == "#FFFFFF")
@@ -309,8 +309,8 @@ namespace TblAHPDFXXML11Engine
                 var ordered = down ? group.OrderByDescending(l => l.StartBaseLine.Y) : group.OrderBy(l => l.StartBaseLine.Y);
                 double size = group[0].PointSize;
                 items.Add(NewItem(string.Concat(ordered.Select(l => l.Value)), group[0],
-                    group.Min(l => l.GlyphRectangle.Left), group.Max(l => l.GlyphRectangle.Top) + size * 0.2,
-                    group.Max(l => l.GlyphRectangle.Right), group.Min(l => l.GlyphRectangle.Bottom) - size * 0.2));
+                    group.Min(l => l.BoundingBox.Left), group.Max(l => l.BoundingBox.Top) + size * 0.2,
+                    group.Max(l => l.BoundingBox.Right), group.Min(l => l.BoundingBox.Bottom) - size * 0.2));
             }
             return items;
         }
@@ -352,7 +352,7 @@ namespace TblAHPDFXXML11Engine
                 {
                     return;
                 }
-                PdfRectangle box = image.Bounds;
+                PdfRectangle box = image.BoundingBox;
                 sheet.Add(new XElement("frame", new XAttribute("frame-type", "image"), new XAttribute("file-id", id),
                     Rect(box.Left, page.Height - box.Top, box.Right, page.Height - box.Bottom), new XAttribute("page-no", pageNo)));
             }

@@ -39,7 +39,7 @@ int execute(const char *inputPath, const char *tempFolder, const char *prefix, i
     char *slash = strrchr(exe, '/');
     strcpy(slash ? slash + 1 : exe, "TblAHPDFXXML11Engine.exe");
 
-    char ints[10][24];
+    char ints[9][24];
     int values[] = { option, changeWhiteChar, red, green, blue, setMinVline, setMinHline, fromPage, toPage };
     for (int i = 0; i < 9; i++)
     {
