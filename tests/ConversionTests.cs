@@ -13,6 +13,9 @@ namespace PdfToCells.Tests
 
         private static string Orientation(WorksheetPart part) => part.Worksheet.GetFirstChild<PageSetup>()!.Orientation!.InnerText;
 
+        private static List<string> TextBoxes(WorksheetPart part) => part.DrawingsPart!.WorksheetDrawing
+            .Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.Shape>().Select(s => s.InnerText).ToList();
+
         private static string FontColor(SpreadsheetDocument doc, string text) => doc.WorkbookPart!.SharedStringTablePart!.SharedStringTable
             .Elements<SharedStringItem>().Single(s => s.InnerText == text).Descendants<RunProperties>().Single().GetFirstChild<Color>()?.Rgb?.Value ?? "";
 
@@ -92,13 +95,15 @@ namespace PdfToCells.Tests
             {
                 var sheets = Chain.Sheets(doc).ToList();
                 var cells = Chain.Cells(doc);
-                // Page 1 turned a quarter: landscape, its text now vertical in text boxes.
+                // Page 1 turned a quarter: landscape, its text now vertical in text boxes, words with their spaces.
                 Assert.Equal("landscape", Orientation(sheets[0]));
                 Assert.DoesNotContain("Apples", cells[0].Values);
-                Assert.Contains("Apples", sheets[0].DrawingsPart!.WorksheetDrawing.Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.Shape>().Select(s => s.InnerText));
-                // Page 2 cut down to a strip around its line of text.
+                Assert.Contains("Apples", TextBoxes(sheets[0]));
+                Assert.Contains("Sales Report", TextBoxes(sheets[0]));
+                // Page 2 turned upside down and cut down to a strip around its line of text, kept in a text box.
                 Assert.Equal("landscape", Orientation(sheets[1]));
-                Assert.Equal("Second page", cells[1].Values.Single());
+                Assert.Empty(cells[1]);
+                Assert.Equal("Second page", TextBoxes(sheets[1]).Single());
             }
         }
 

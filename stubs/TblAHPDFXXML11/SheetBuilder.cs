@@ -1,7 +1,7 @@
 // Part of the stand-in for the native PDF-to-XML engine: lays one PDF page out as a sheet. Ruled tables
 // (Tabula) become bordered cells, with merges where a cell spans grid lines; other text becomes rows
-// (one a line) and columns (one a block of words); images and, with option bit 256, vertical text become
-// frames. Coordinates are points from the top-left of the page as shown (PdfPig applies crop box and
+// (one a line) and columns (one a block of words); images and, with option bit 256, vertical and
+// upside-down text become frames. Coordinates are points from the top-left of the page as shown (PdfPig applies crop box and
 // rotation).
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -62,11 +62,11 @@ namespace TblAHPDFXXML11Engine
                     items.Add(NewItem(word.Text, word.Letters[0], word.BoundingBox.Left, baseline + size * 0.8, word.BoundingBox.Right, baseline - size * 0.2));
                 }
             }
-            var vertical = VerticalItems();
+            var turned = TurnedItems();
             if (!options.Has(EngineOptions.VerticalTextBox))
             {
-                items.AddRange(vertical);
-                vertical.Clear();
+                items.AddRange(turned);
+                turned.Clear();
             }
             items.RemoveAll(i => (i.L + i.R) / 2 < 0 || (i.L + i.R) / 2 > page.Width || (i.T + i.B) / 2 < 0 || (i.T + i.B) / 2 > page.Height);
 
@@ -161,7 +161,7 @@ namespace TblAHPDFXXML11Engine
             {
                 AddImages();
             }
-            foreach (Item item in vertical)
+            foreach (Item item in turned)
             {
                 sheet.Add(new XElement("frame", new XAttribute("frame-type", "textbox"), Rect(item.L, item.T, item.R, item.B), new XAttribute("page-no", pageNo),
                     RunElement(item.Text, item.Style, item.L, item.T, item.R, item.B, null)));
@@ -285,17 +285,20 @@ namespace TblAHPDFXXML11Engine
             };
         }
 
-        /// <summary>Letters turned by 90 or 270 degrees, grouped into columns of text.</summary>
-        private List<Item> VerticalItems()
+        /// <summary>Letters turned by 90, 180 or 270 degrees, grouped into lines of text in reading order.</summary>
+        private List<Item> TurnedItems()
         {
-            var letters = page.Letters.Where(l => (l.TextOrientation == TextOrientation.Rotate90 || l.TextOrientation == TextOrientation.Rotate270)
-                && !string.IsNullOrWhiteSpace(l.Value)).OrderBy(l => l.StartBaseLine.X).ThenByDescending(l => l.StartBaseLine.Y).ToList();
+            // 行の位置と行に沿った位置: 縦書きはX・Y、逆さの文字はY・X
+            double Across(Letter l) => l.TextOrientation == TextOrientation.Rotate180 ? l.StartBaseLine.Y : l.StartBaseLine.X;
+            double Along(Letter l) => l.TextOrientation == TextOrientation.Rotate180 ? l.StartBaseLine.X : l.StartBaseLine.Y;
+            var letters = page.Letters.Where(l => l.TextOrientation == TextOrientation.Rotate90 || l.TextOrientation == TextOrientation.Rotate180
+                || l.TextOrientation == TextOrientation.Rotate270).OrderBy(Across).ThenByDescending(Along).ToList();
             var groups = new List<List<Letter>>();
             foreach (Letter letter in letters)
             {
                 var group = groups.FirstOrDefault(g => g[0].TextOrientation == letter.TextOrientation
-                    && Math.Abs(g[0].StartBaseLine.X - letter.StartBaseLine.X) < letter.PointSize / 2
-                    && g.Min(l => Math.Abs(l.StartBaseLine.Y - letter.StartBaseLine.Y)) < letter.PointSize * 1.5);
+                    && Math.Abs(Across(g[0]) - Across(letter)) < letter.PointSize / 2
+                    && g.Min(l => Math.Abs(Along(l) - Along(letter))) < letter.PointSize * 1.5);
                 if (group == null)
                 {
                     groups.Add(group = new List<Letter>());
@@ -303,14 +306,15 @@ namespace TblAHPDFXXML11Engine
                 group.Add(letter);
             }
             var items = new List<Item>();
-            foreach (var group in groups)
+            foreach (var group in groups.Where(g => g.Any(l => !string.IsNullOrWhiteSpace(l.Value))))
             {
-                bool down = group[0].TextOrientation == TextOrientation.Rotate90;
-                var ordered = down ? group.OrderByDescending(l => l.StartBaseLine.Y) : group.OrderBy(l => l.StartBaseLine.Y);
+                // 270度は上へ、90度は下へ、180度は左へ読む
+                var ordered = group[0].TextOrientation == TextOrientation.Rotate270 ? group.OrderBy(Along) : group.OrderByDescending(Along);
                 double size = group[0].PointSize;
-                items.Add(NewItem(string.Concat(ordered.Select(l => l.Value)), group[0],
-                    group.Min(l => l.BoundingBox.Left), group.Max(l => l.BoundingBox.Top) + size * 0.2,
-                    group.Max(l => l.BoundingBox.Right), group.Min(l => l.BoundingBox.Bottom) - size * 0.2));
+                double padX = group[0].TextOrientation == TextOrientation.Rotate180 ? size * 0.2 : 0, padY = size * 0.2 - padX;
+                items.Add(NewItem(string.Concat(ordered.Select(l => l.Value)).Trim(), group.First(l => !string.IsNullOrWhiteSpace(l.Value)),
+                    group.Min(l => l.BoundingBox.Left) - padX, group.Max(l => l.BoundingBox.Top) + padY,
+                    group.Max(l => l.BoundingBox.Right) + padX, group.Min(l => l.BoundingBox.Bottom) - padY));
             }
             return items;
         }
