@@ -81,17 +81,13 @@ namespace MiroRex
                 AddWarning(opt, ErrorCode.IferrModifyNotAllowed);
                 return null;
             }
-            return WritePdf(opt, "rotate.pdf", (src, dst) =>
+            return CopyPages(opt, "rotate.pdf", (page, pageNo) =>
             {
-                for (int i = 0; i < src.PageCount; i++)
+                foreach (OptRotate rotate in opt.RotateList)
                 {
-                    PdfPage page = dst.AddPage(src.Pages[i]);
-                    foreach (OptRotate rotate in opt.RotateList)
+                    if (rotate.PageNo == pageNo)
                     {
-                        if (rotate.PageNo == i + 1)
-                        {
-                            page.Rotate = (page.Rotate + rotate.Angle) % 360;
-                        }
+                        page.Rotate = (page.Rotate + rotate.Angle) % 360;
                     }
                 }
             });
@@ -112,20 +108,16 @@ namespace MiroRex
                 AddWarning(opt, ErrorCode.IferrTrimmingNotAllowed);
                 return null;
             }
-            return WritePdf(opt, "trimming.pdf", (src, dst) =>
+            return CopyPages(opt, "trimming.pdf", (page, pageNo) =>
             {
-                for (int i = 0; i < src.PageCount; i++)
+                foreach (OptTrimming trim in opt.TrimmingList)
                 {
-                    PdfPage page = dst.AddPage(src.Pages[i]);
-                    foreach (OptTrimming trim in opt.TrimmingList)
+                    if (trim.PageNo == pageNo)
                     {
-                        if (trim.PageNo == i + 1)
-                        {
-                            PdfRectangle box = page.MediaBox;
-                            page.CropBox = new PdfRectangle(
-                                new XPoint(box.X1 + trim.Left * pixelPoint, box.Y1 + trim.Bottom * pixelPoint),
-                                new XPoint(box.X2 - trim.Right * pixelPoint, box.Y2 - trim.Top * pixelPoint));
-                        }
+                        PdfRectangle box = page.MediaBox;
+                        page.CropBox = new PdfRectangle(
+                            new XPoint(box.X1 + trim.Left * pixelPoint, box.Y1 + trim.Bottom * pixelPoint),
+                            new XPoint(box.X2 - trim.Right * pixelPoint, box.Y2 - trim.Top * pixelPoint));
                     }
                 }
             });
@@ -146,6 +138,20 @@ namespace MiroRex
                 foreach (OptPages pages in opt.PagesList)
                 {
                     dst.AddPage(src.Pages[pages.PageNo - 1]);
+                }
+            });
+        }
+
+        /// <summary>
+        /// 全ページをコピーし、各ページ(ページ番号は1から)にchangeを適用したPDFを一時フォルダに保存する。
+        /// </summary>
+        private string CopyPages(TblOption opt, string fileName, Action<PdfPage, int> change)
+        {
+            return WritePdf(opt, fileName, (src, dst) =>
+            {
+                for (int i = 0; i < src.PageCount; i++)
+                {
+                    change(dst.AddPage(src.Pages[i]), i + 1);
                 }
             });
         }
