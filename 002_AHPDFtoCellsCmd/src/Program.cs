@@ -1,7 +1,6 @@
 using MiroRex;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 
 namespace AHPDFtoCellsCmd
@@ -694,7 +693,6 @@ namespace AHPDFtoCellsCmd
         /// </summary>
         private static string GetProcessPath()
         {
-            Process mainProcessObj = Process.GetCurrentProcess();
             string mainPath = System.Reflection.Assembly.GetEntryAssembly().Location;
             return mainPath.Substring(0, mainPath.Length - Constants.CommandName.Length);
         }
