@@ -1,8 +1,8 @@
 // Part of the stand-in for the native PDF-to-XML engine: lays one PDF page out as a sheet. Ruled tables
 // (Tabula) become bordered cells, with merges where a cell spans grid lines; other text becomes rows
 // (one a line) and columns (one a block of words); images and, with option bit 256, vertical and
-// upside-down text become frames. Coordinates are points from the top-left of the page as shown (PdfPig applies crop box and
-// rotation).
+// upside-down text become frames. Coordinates are points from the top-left of the page as shown
+// (PdfPig applies crop box and rotation).
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Tabula;
@@ -308,10 +308,12 @@ namespace TblAHPDFXXML11Engine
             var items = new List<Item>();
             foreach (var group in groups.Where(g => g.Any(l => !string.IsNullOrWhiteSpace(l.Value))))
             {
-                // 270度は上へ、90度は下へ、180度は左へ読む
-                var ordered = group[0].TextOrientation == TextOrientation.Rotate270 ? group.OrderBy(Along) : group.OrderByDescending(Along);
+                // 270度は上へ、90度は下へ、180度は左へ読む。余白は行に沿った向きに付ける
+                TextOrientation turn = group[0].TextOrientation;
+                var ordered = turn == TextOrientation.Rotate270 ? group.OrderBy(Along) : group.OrderByDescending(Along);
                 double size = group[0].PointSize;
-                double padX = group[0].TextOrientation == TextOrientation.Rotate180 ? size * 0.2 : 0, padY = size * 0.2 - padX;
+                double padX = turn == TextOrientation.Rotate180 ? size * 0.2 : 0;
+                double padY = turn == TextOrientation.Rotate180 ? 0 : size * 0.2;
                 items.Add(NewItem(string.Concat(ordered.Select(l => l.Value)).Trim(), group.First(l => !string.IsNullOrWhiteSpace(l.Value)),
                     group.Min(l => l.BoundingBox.Left) - padX, group.Max(l => l.BoundingBox.Top) + padY,
                     group.Max(l => l.BoundingBox.Right) + padX, group.Min(l => l.BoundingBox.Bottom) - padY));
