@@ -5,7 +5,7 @@ namespace MiroRex.Properties
     /// </summary>
     internal class Resources
     {
-        private static System.Resources.ResourceManager? resourceMan;
+        private static System.Resources.ResourceManager resourceMan;
 
         internal static System.Resources.ResourceManager ResourceManager
         {
@@ -23,7 +23,7 @@ namespace MiroRex.Properties
         {
             get
             {
-                return (System.Drawing.Icon)ResourceManager.GetObject("info4")!;
+                return (System.Drawing.Icon)ResourceManager.GetObject("info4");
             }
         }
     }
