@@ -38,7 +38,7 @@ namespace BraviNix
             DumpHelper.dump(level + 1, "m_hlink:" + m_hlink);
             DumpHelper.dump(level + 1, "m_rotation:" + m_rotation.ToString());
             DumpHelper.dump(level + 1, "m_flip_horizontal:" + m_flip_horizontal.ToString());
-            // m_flip_vertical is not printed by dump, so it cannot be seen in the output.
+            DumpHelper.dump(level + 1, "m_flip_vertical:" + m_flip_vertical.ToString());
             DumpHelper.dump(level + 1, "m_zorder:" + m_zorder.ToString());
             DumpHelper.dump(level + 1, "m_writing_mode:" + m_writing_mode.ToString());
             m_rect.dump(level + 1);

@@ -61,12 +61,11 @@ namespace BraviNix
         }
 
         /// <summary>
-        /// MemberwiseClone shares the dictionary itself, so loading the clone also changes the
-        /// original.
+        /// The clone gets its own dictionary, so loading the clone leaves the original's entries.
         /// </summary>
         public EvsanoOutlines Clone()
         {
-            return (EvsanoOutlines)this.MemberwiseClone();
+            return new EvsanoOutlines(this);
         }
 
         public void load(XmlElement currentElem)

@@ -36,10 +36,9 @@ namespace BraviNix
         }
 
         /// <summary>
-        /// The base constructor runs first and makes a fresh common attribute object; it is not
-        /// copied from the source.
+        /// The base copy constructor runs first and takes the source's common attribute object.
         /// </summary>
-        public EvsanoStyleBorder(EvsanoStyleBorder val)
+        public EvsanoStyleBorder(EvsanoStyleBorder val) : base(val)
         {
             //边框
             this.m_border_t = val.m_border_t; //边框（上）

@@ -22,7 +22,7 @@ namespace BraviNix
         /// </summary>
         public void dump(int level)
         {
-            DumpHelper.dump(level, "EvsanoStyleBorder");
+            DumpHelper.dump(level, "EvsanoStyleCell");
             borderDump(level+1);
             DumpHelper.dump(level+1, "m_align:" + m_align);
             DumpHelper.dump(level+1, "m_vertical_align:" + m_vertical_align);
@@ -47,7 +47,7 @@ namespace BraviNix
         /// The mesh and both borders are shared with val, not copied, so changing one through
         /// either cell shows up in both.
         /// </summary>
-        public EvsanoStyleCell(EvsanoStyleCell val)
+        public EvsanoStyleCell(EvsanoStyleCell val) : base(val)
         {
             m_mesh = val.m_mesh;
             m_align = val.m_align;
@@ -148,7 +148,7 @@ namespace BraviNix
         public EvsanoStyleFrame()
         {
         }
-        public EvsanoStyleFrame(EvsanoStyleFrame val)
+        public EvsanoStyleFrame(EvsanoStyleFrame val) : base(val)
         {
         }
         public EvsanoStyleFrame Clone()
@@ -175,7 +175,7 @@ namespace BraviNix
         public EvsanoStylePage()
         {
         }
-        public EvsanoStylePage(EvsanoStylePage val)
+        public EvsanoStylePage(EvsanoStylePage val) : base(val)
         {
         }
         public EvsanoStylePage Clone()
@@ -225,8 +225,11 @@ namespace BraviNix
         /// <summary>
         /// Font and stroke are shared with val, not copied.
         /// </summary>
-        public EvsanoStylePageNo(EvsanoStylePageNo val)
+        public EvsanoStylePageNo(EvsanoStylePageNo val) : base(val)
         {
+            m_start_no = val.m_start_no;
+            m_no_type = val.m_no_type;
+            m_no_format = val.m_no_format;
             m_font = val.m_font;
             m_stroke = val.m_stroke;
             m_list_text_result = val.m_list_text_result;
@@ -347,7 +350,7 @@ namespace BraviNix
         /// <summary>
         /// The mesh is shared with val, while the numeric and string values are copied.
         /// </summary>
-        public EvsanoStyleParagraph(EvsanoStyleParagraph val)
+        public EvsanoStyleParagraph(EvsanoStyleParagraph val) : base(val)
         {
             m_mesh = val.m_mesh;
             m_indent_first = val.m_indent_first;
@@ -463,7 +466,7 @@ namespace BraviNix
         {
             m_mesh = new EvsanoMesh();
         }
-        public EvsanoStyleRow(EvsanoStyleRow val)
+        public EvsanoStyleRow(EvsanoStyleRow val) : base(val)
         {
             m_mesh = val.m_mesh;
         }
@@ -524,7 +527,7 @@ namespace BraviNix
         /// <summary>
         /// Mesh, font and stroke are shared with val, not copied.
         /// </summary>
-        public EvsanoStyleRun(EvsanoStyleRun val)
+        public EvsanoStyleRun(EvsanoStyleRun val) : base(val)
         {
             m_mesh = val.m_mesh;
             m_font = val.m_font;
@@ -911,7 +914,7 @@ namespace BraviNix
         public EvsanoStyleSection()
         {
         }
-        public EvsanoStyleSection(EvsanoStyleSection val)
+        public EvsanoStyleSection(EvsanoStyleSection val) : base(val)
         {
         }
         public EvsanoStyleSection Clone()
@@ -941,7 +944,7 @@ namespace BraviNix
         {
             m_mesh = new EvsanoMesh();
         }
-        public EvsanoStyleTable(EvsanoStyleTable val)
+        public EvsanoStyleTable(EvsanoStyleTable val) : base(val)
         {
             m_mesh = val.m_mesh;
         }

@@ -71,6 +71,9 @@ namespace BraviNix
             this.verticalPercent = val.verticalPercent;
             this.color = val.color;
             this.backColor = val.backColor;
+            this.charSet = val.charSet;
+            this.familyName = val.familyName;
+            this.displayDpi = val.displayDpi;
 
             if (val.bundles != null)
             {

@@ -9,15 +9,15 @@ namespace BraviNix
     public struct NoExcptionParse
     {
 		/// <summary>
-		/// A value that passes isNumeric but not int.Parse, such as "1.5" or a number beyond the
-		/// int range, still throws here.
+		/// A value that passes isNumeric but is no int, such as "1.5" or a number beyond the int
+		/// range, also gives the default.
 		/// </summary>
 		public int Parse(string str, int def)
 		{
 			int ret = def;
 			if(isNumeric(str))
 			{
-				ret = int.Parse(str);
+				ret = int.TryParse(str, out int v) ? v : def;
 			}
 			return ret;
 		}
@@ -54,7 +54,7 @@ namespace BraviNix
 			uint ret = def;
 			if(isNumeric(str))
 			{
-				ret = uint.Parse(str);
+				ret = uint.TryParse(str, out uint v) ? v : def;
 			}
 			return ret;
 		}
@@ -64,7 +64,7 @@ namespace BraviNix
 			float ret = def;
 			if(isNumeric(str))
 			{
-				ret = float.Parse(str);
+				ret = float.TryParse(str, out float v) ? v : def;
 			}
 			return ret;
 		}
@@ -84,7 +84,7 @@ namespace BraviNix
 			short ret = def;
 			if(isNumeric(str))
 			{
-				ret = short.Parse(str);
+				ret = short.TryParse(str, out short v) ? v : def;
 			}
 			return ret;
 		}
@@ -94,7 +94,7 @@ namespace BraviNix
 			ushort ret = def;
 			if(isNumeric(str))
 			{
-				ret = ushort.Parse(str);
+				ret = ushort.TryParse(str, out ushort v) ? v : def;
 			}
 			return ret;
 		}
@@ -104,14 +104,13 @@ namespace BraviNix
 			long ret = def;
 			if(isNumeric(str))
 			{
-				ret = long.Parse(str);
+				ret = long.TryParse(str, out long v) ? v : def;
 			}
 			return ret;
 		}
 
 		/// <summary>
-		/// True if any of the numeric types accepts the text, so an integer parser can be reached
-		/// with a fractional or overflowing string.
+		/// True if any of the numeric types accepts the text; each parser still checks its own type.
 		/// </summary>
 		private bool isNumeric(string val)
 		{

@@ -10,7 +10,7 @@ namespace BraviNix
         {
             // Whitespace is kept so text nodes with spacing survive the load.
             xml.PreserveWhitespace = true;
-            using FileStream fs = new FileStream(path, FileMode.Open);
+            using FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             using MemoryStream ms = new MemoryStream();
             // The whole file is buffered in memory, so the file handle is released before parsing,
             // and the reader decodes it as UTF-8.
