@@ -36,6 +36,7 @@ namespace PdfToCells.Tests
         [InlineData("-page|2-", "FATAL:パラメータエラー :-page :パラメータの値に誤りがあります。")]
         [InlineData("-page|1,abc", "FATAL:パラメータエラー :-page :パラメータの値に誤りがあります。")]
         [InlineData("-page|0", "FATAL:パラメータエラー :-page :パラメータの値に誤りがあります。")]
+        [InlineData("-page|1-99999999999", "FATAL:パラメータエラー :-page :パラメータの値に誤りがあります。")]
         [InlineData("-page|1-2-3", "FATAL:パラメータエラー :-page :パラメータの値に誤りがあります。")]
         [InlineData("-chwtxt|r1|x2|b3", "FATAL:パラメータエラー :-chwtxt:red green blueの値を正しく指定してください。 :パラメータの値に誤りがあります。")]
         [InlineData("-chwtxt|r1|gx|b3", "FATAL:パラメータエラー :-chwtxt:g :パラメータの値に誤りがあります。")]
@@ -101,6 +102,9 @@ namespace PdfToCells.Tests
 
             run = RunCmd("-f", "-d", input, "-o", Path.Combine(dir, "none"), "-p", "@XLSX");
             Assert.Equal((-1, Cmd + "FATAL:出力先フォルダーが不正です。\n"), run);
+            run = RunCmd("-f", "-d", Path.Combine(dir, "none"), "-o", output, "-p", "@XLSX");
+            Assert.Equal((-1, Cmd + "FATAL:入力フォルダーが不正です。\n"), run);
+            Assert.Equal((0, ""), RunCmd("-f", "-d", output, "-o", output, "-p", "@XLSX"));
         }
     }
 }

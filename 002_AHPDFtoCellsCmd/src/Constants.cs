@@ -4,10 +4,6 @@ namespace AHPDFtoCellsCmd
     {
         public const string NotParameterValue = "パラメータの値が設定されていません。";
         public const string ErrorParameterValue = "パラメータの値に誤りがあります。";
-        /// <summary>
-        /// This must match the executable's file name exactly. GetProcessPath removes this many
-        /// characters from the process path.
-        /// </summary>
         public const string CommandName = "TblAHPDFtoCellsCmd.exe";
         public const string CommandExe = "TblAHPDFtoCellsCmd :";
         public const string NormalFinish = "正常終了しました。";

@@ -74,6 +74,12 @@ namespace AHPDFtoCellsCmd
             // フォルダを指定しているかどうか
             if (cmdOption.FolderSpecification)
             {
+                // 入力フォルダが存在するかどうか
+                if (!Directory.Exists(cmdOption.PdfPath))
+                {
+                    DisplayMessage(Constants.Fatal + "入力フォルダーが不正です。");
+                    return -1;     // 異常処理
+                }
                 // フォルダが存在するかどうか
                 if (!Directory.Exists(cmdOption.XlsxPath))
                 {
@@ -81,6 +87,7 @@ namespace AHPDFtoCellsCmd
                     return -1;     // 異常処理
                 }
                 // フォルダ内の全ファイルをループ
+                retValue = 0;
                 foreach (string filePath in Directory.GetFiles(cmdOption.PdfPath))
                 {
                     string fileNameWithoutExtension;
@@ -88,10 +95,11 @@ namespace AHPDFtoCellsCmd
                     // 出力ファイル名（フルパス）
                     string xlsxFilePath = Path.Combine(cmdOption.XlsxPath, fileNameWithoutExtension + ".xlsx");
 
-                    // Each result overwrites retValue, so the exit code reflects only the last
-                    // file. An earlier failure is reported on the console but does not change the
-                    // exit code. An empty folder returns 1, the value left over from parsing.
-                    retValue = Convert(filePath, xlsxFilePath, cmdOption);
+                    // Any failed file makes the exit code -1; an empty folder returns 0.
+                    if (Convert(filePath, xlsxFilePath, cmdOption) != 0)
+                    {
+                        retValue = -1;
+                    }
                 }
             }
             else
@@ -304,12 +312,11 @@ namespace AHPDFtoCellsCmd
                             try
                             {
                                 // float.Parse uses the current culture, so the decimal separator
-                                // depends on the machine's locale. An OverflowException is not
-                                // caught here. Negative values are accepted.
+                                // depends on the machine's locale. Negative values are accepted.
                                 cmdOption.MinVlineValue = float.Parse(args[i]);
                                 cmdOption.IsMinVlineLength = true;
                             }
-                            catch (System.FormatException)
+                            catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
                             {
                                 MessageParameterIllegalValue(Parameters.MinVerticalLine);
                                 return -1;
@@ -331,7 +338,7 @@ namespace AHPDFtoCellsCmd
                                 cmdOption.MinHlineValue = float.Parse(args[i]);
                                 cmdOption.IsMinHlineLength = true;
                             }
-                            catch (System.FormatException)
+                            catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
                             {
                                 MessageParameterIllegalValue(Parameters.MinHorizontalLine);
                                 return -1;
@@ -428,12 +435,9 @@ namespace AHPDFtoCellsCmd
                         {
                             try
                             {
-                                // Int32.Parse throws OverflowException for values beyond the int
-                                // range. Only FormatException is caught, so such a value escapes
-                                // as an exception.
                                 int pagevalue = Int32.Parse(cstr[j]);
                             }
-                            catch (System.FormatException)
+                            catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
                             {
                                 MessageParameterIllegalValue(Parameters.Page); //数値でない文字列
                                 return false;
@@ -457,7 +461,7 @@ namespace AHPDFtoCellsCmd
                             return false;
                         }
                     }
-                    catch (System.FormatException)
+                    catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
                     {
                         MessageParameterIllegalValue(Parameters.Page); //数値でない文字列
                         return false;
@@ -493,7 +497,7 @@ namespace AHPDFtoCellsCmd
             {
                 num = int.Parse(numString);
             }
-            catch (System.FormatException)
+            catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
             {
                 MessageParameterIllegalValue("chwtxt:" + firstAlphabet);
                 return false;
@@ -687,14 +691,12 @@ namespace AHPDFtoCellsCmd
             DisplayMessage(Constants.Fatal + "パラメータエラー :-" + str + " :パラメータの値が設定されていません。");
         }
         /// <summary>
-        /// Strips the file name from the full executable path, keeping the trailing separator. This
-        /// relies on the executable being named exactly as in CommandName; a renamed file would
-        /// leave a wrong prefix.
+        /// Strips the file name from the full executable path, keeping the trailing separator.
         /// </summary>
         private static string GetProcessPath()
         {
             string mainPath = System.Reflection.Assembly.GetEntryAssembly().Location;
-            return mainPath.Substring(0, mainPath.Length - Constants.CommandName.Length);
+            return Path.GetDirectoryName(mainPath) + Path.DirectorySeparatorChar;
         }
     }
 }
