@@ -119,6 +119,8 @@ namespace PdfToCells.Tests
         [InlineData("9", "5", true)]
         [InlineData("1,x", "1,2,3,4,5", true)]
         [InlineData("1-2-3", "1,2,3,4,5", true)]
+        [InlineData("2,99999999999", "1,2,3,4,5", true)]
+        [InlineData("2-99999999999", "1,2,3,4,5", true)]
         public void PageRangeSelectsPagesInTheOrderWritten(string range, string pages, bool warned)
         {
             var opt = Option("");

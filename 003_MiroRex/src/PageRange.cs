@@ -48,7 +48,7 @@ namespace MiroRex
                                 // second pass (i = 1) parses the end, kept in page_end.
                                 page_from = int.Parse(start_to_end[i]);
                             }
-                            catch (FormatException)
+                            catch (Exception e) when (e is FormatException || e is OverflowException)
                             {
                                 // Any unparsable part discards the pages collected so far and
                                 // selects every page.
@@ -125,7 +125,7 @@ namespace MiroRex
                     {
                         page_no = int.Parse(one_range);
                     }
-                    catch (FormatException)
+                    catch (Exception e) when (e is FormatException || e is OverflowException)
                     {
                         AddWarningErrorList(tblOption, ErrorCode.IferrIllegalPageno);
                         PagesList.Clear();

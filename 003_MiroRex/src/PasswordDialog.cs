@@ -94,6 +94,7 @@ namespace MiroRex
                 Password = form.textBox2.Text;
                 Ok = true;
             }
+            form.Dispose();
         }
     }
     internal class Dialog1 : Form
