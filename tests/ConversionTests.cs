@@ -16,6 +16,9 @@ namespace PdfToCells.Tests
         private static List<string> TextBoxes(WorksheetPart part) => part.DrawingsPart!.WorksheetDrawing
             .Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.Shape>().Select(s => s.InnerText).ToList();
 
+        private static IEnumerable<DocumentFormat.OpenXml.Drawing.TextVerticalValues> Writing(WorksheetPart part) => part.DrawingsPart!.WorksheetDrawing
+            .Descendants<DocumentFormat.OpenXml.Drawing.BodyProperties>().Select(b => b.Vertical!.Value);
+
         private static string FontColor(SpreadsheetDocument doc, string text) => doc.WorkbookPart!.SharedStringTablePart!.SharedStringTable
             .Elements<SharedStringItem>().Single(s => s.InnerText == text).Descendants<RunProperties>().Single().GetFirstChild<Color>()?.Rgb?.Value ?? "";
 
@@ -100,10 +103,12 @@ namespace PdfToCells.Tests
                 Assert.DoesNotContain("Apples", cells[0].Values);
                 Assert.Contains("Apples", TextBoxes(sheets[0]));
                 Assert.Contains("Sales Report", TextBoxes(sheets[0]));
+                Assert.All(Writing(sheets[0]), w => Assert.Equal(DocumentFormat.OpenXml.Drawing.TextVerticalValues.EastAsianVetical, w));
                 // Page 2 turned upside down and cut down to a strip around its line of text, kept in a text box.
                 Assert.Equal("landscape", Orientation(sheets[1]));
                 Assert.Empty(cells[1]);
                 Assert.Equal("Second page", TextBoxes(sheets[1]).Single());
+                Assert.Equal(DocumentFormat.OpenXml.Drawing.TextVerticalValues.Horizontal, Writing(sheets[1]).Single());
             }
         }
 

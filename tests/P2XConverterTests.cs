@@ -80,6 +80,23 @@ namespace PdfToCells.Tests
             string FormatCode(string reference) => styles.NumberingFormats!.Elements<NumberingFormat>()
                 .Single(n => n.NumberFormatId!.Value == Format(reference).NumberFormatId!.Value).FormatCode!.Value!;
             Assert.Equal(("#,##0.0", "$#,##0.00;($#,##0.00)", "0.0%"), (FormatCode("A2"), FormatCode("B2"), FormatCode("A3")));
+            Assert.All(styles.NumberingFormats!.Elements<NumberingFormat>(), n => Assert.True(n.NumberFormatId!.Value >= 164));
+
+            // A culture with a decimal comma reads and writes the same numbers.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                using (var doc = SpreadsheetDocument.Open(Convert("rules"), false))
+                {
+                    var german = Chain.Cells(doc)[0];
+                    Assert.Equal(("1234.5", "-12.5", "0.125"), (german["A2"], german["B2"], german["A3"]));
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -95,7 +112,31 @@ namespace PdfToCells.Tests
             Assert.Equal("縦書き", shape.TextBody!.InnerText);
             var run = shape.TextBody.Descendants<DocumentFormat.OpenXml.Drawing.RunProperties>().Single();
             Assert.Equal((1200, true, true), (run.FontSize!.Value, run.Bold!.Value, run.Italic!.Value));
+            Assert.Equal("FF0000", ((DocumentFormat.OpenXml.Drawing.RgbColorModelHex)run.GetFirstChild<DocumentFormat.OpenXml.Drawing.SolidFill>()!.Single()).Val!.Value);
             Assert.Equal(DocumentFormat.OpenXml.Drawing.TextVerticalValues.EastAsianVetical, shape.TextBody.BodyProperties!.Vertical!.Value);
+        }
+
+        [Fact]
+        public void UnknownImageIsLeftOutAndATextboxWithoutStyleIsHorizontalText()
+        {
+            using (var doc = SpreadsheetDocument.Open(Convert("layout"), false))
+            {
+                var drawing = Chain.Sheets(doc).Single().DrawingsPart!;
+                Assert.Empty(drawing.ImageParts);
+                var shape = drawing.WorksheetDrawing.Elements<TwoCellAnchor>().Single().GetFirstChild<Shape>()!;
+                Assert.Equal("Plain", shape.TextBody!.InnerText);
+                Assert.Equal(DocumentFormat.OpenXml.Drawing.TextVerticalValues.Horizontal, shape.TextBody.BodyProperties!.Vertical!.Value);
+            }
+        }
+
+        [Fact]
+        public void RowsGrowToTheirLargestRunFont()
+        {
+            using (var doc = SpreadsheetDocument.Open(Convert("layout"), false))
+            {
+                var rows = Chain.Sheets(doc).Single().Worksheet.Descendants<Row>().ToList();
+                Assert.Equal((25.0, 25.0), (rows[0].Height!.Value, rows[1].Height!.Value));
+            }
         }
 
         [Fact]
@@ -125,7 +166,7 @@ namespace PdfToCells.Tests
             }
             Assert.Equal((4u, (uint?)null), Indents(Convert("indent")));
             Assert.Equal(((uint?)null, (uint?)null), Indents(Convert("indent", notUseIndent: true)));
-            Assert.Equal((4u, 4u), Indents(Convert("indent", rightIndent: true)));
+            Assert.Equal((4u, 5u), Indents(Convert("indent", rightIndent: true)));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -114,8 +115,6 @@ namespace Pdf2XlsxConverter
             float cellL = PdfCell.getRun(0).getRect().getL();
             float celR = PdfCell.getRun(nRun - 1).getRect().getR();
 
-            //フォント
-            Font nfont = (Font)WorkbookPart.WorkbookStylesPart.Stylesheet.Fonts.ChildElements[FontId];
             //フォントを変換しながら、大きさベースでインデントを計算
             //大きさベスで計算するとフォント変換後に微妙にずれてくる
             for (int i = 0; i < nRun; i++)
@@ -125,9 +124,11 @@ namespace Pdf2XlsxConverter
 
                 ConvertFont fontConvert = GetConvertFont(false, "", 0);
                 SetTextWidth(fontConvert.PdfFont);
+                //フォント
+                Font nfont = (Font)WorkbookPart.WorkbookStylesPart.Stylesheet.Fonts.ChildElements[FontId];
 
-                // The row keeps the larger of the row height and the font size.
-                if (nfont.FontSize.Val > RowHeight)
+                // The row keeps the larger of the row height and the largest run's font size.
+                if (nfont.FontSize.Val > ActualHeight)
                 {
                     ActualHeight = nfont.FontSize.Val;
                 }
@@ -247,8 +248,8 @@ namespace Pdf2XlsxConverter
             // stored as 0.125 and shown through the percent format.
             Cell.CellValue = new CellValue(
                 IsPercent(str)
-                    ? Convert.ToString(Convert.ToDouble(xlnumstr) / 100)
-                    : Convert.ToString(Convert.ToDouble(xlnumstr))
+                    ? Convert.ToString(Convert.ToDouble(xlnumstr, CultureInfo.InvariantCulture) / 100, CultureInfo.InvariantCulture)
+                    : Convert.ToString(Convert.ToDouble(xlnumstr, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)
             );
 
             CorrectColumnWidth(TextsWidth);
@@ -397,7 +398,7 @@ namespace Pdf2XlsxConverter
                     //実際に使った高さ取得のためにFontを取得
                     Font fontOfCell = (Font)WorkbookPart.WorkbookStylesPart.Stylesheet.Fonts.ChildElements[FontId];
                     double textActualH = AdjustRowHeight(fontOfCell.FontSize.Val, RowHeight);
-                    ActualHeight = textActualH;
+                    ActualHeight = Math.Max(ActualHeight, textActualH);
 
                     NeedCR = false;
                 }
@@ -480,7 +481,7 @@ namespace Pdf2XlsxConverter
 
             // XMLのRectを見て大きい場所を使う（XMLで実際のデータ-字下が含まれている高さのため、フォントサイズが小さい方が差があることがあるから）
             BraviNix.EvsanoRect rect = PdfRun.getRect();
-            if ((rect.getB() - rect.getT()) > height)
+            if ((rect.getB() - rect.getT()) > actualHeight)
             {
                 actualHeight = rect.getB() - rect.getT();
             }

@@ -33,14 +33,14 @@ namespace Pdf2XlsxConverter
             if (NumberFormatDictionary.Count == 0 || !NumberFormatDictionary.ContainsKey(hashNo))
             {   // フォーマット形式コードが存在しない場合
 
-                // The id is the existing format count plus one, so the first added code gets 1,
-                // the second 2, and so on. Count is then set to that same id.
-                FormatId = WorkbookPart.WorkbookStylesPart.Stylesheet.NumberingFormats.ChildElements.Count + 1;
+                // Ids below 164 are built-in formats, so the first added code gets 164, the second
+                // 165, and so on. Count is then set to the number of codes.
+                FormatId = WorkbookPart.WorkbookStylesPart.Stylesheet.NumberingFormats.ChildElements.Count + 164;
 
                 NumberingFormat datatype = new NumberingFormat { NumberFormatId = (uint)FormatId, FormatCode = (StringValue)Formatstring };
                 WorkbookPart.WorkbookStylesPart.Stylesheet.NumberingFormats.AppendChild(datatype);
 
-                WorkbookPart.WorkbookStylesPart.Stylesheet.NumberingFormats.Count = (uint)FormatId;
+                WorkbookPart.WorkbookStylesPart.Stylesheet.NumberingFormats.Count = (uint)WorkbookPart.WorkbookStylesPart.Stylesheet.NumberingFormats.ChildElements.Count;
 
                 // フォーマットコードを追加
                 ExpansionNumberFormat fm = new ExpansionNumberFormat { NumberFormat = datatype, Index = (uint)FormatId };

@@ -217,8 +217,11 @@ private int CreateXlsxFontWithSize()
         font.Underline = under;
     }
 
-    // Vertical alignment is not copied, so a copy made at a new size never keeps superscript or
-    // subscript.
+    if (pdfFont.VerticalTextAlignment != null) {
+        VerticalTextAlignment vAlign = new VerticalTextAlignment() { Val = pdfFont.VerticalTextAlignment.Val };
+        font.VerticalTextAlignment = vAlign;
+    }
+
     FontName fName = new FontName() { Val = P2XConst.DefaultJapaneseFont };
 
     if (pdfFont.FontName == null || pdfFont.FontName.Val.Equals("")) {

@@ -217,21 +217,23 @@ namespace Pdf2XlsxConverter
           int c = Tools.GetColumnNoFromCellReference(((Cell)Row.ChildElements[iCol]).CellReference);
           if (col < c - 1)
           {
-            int x = col;
-            if (IsExist(x) == false)
+            for (int x = col; x < c - 1; x++)
             {
-              uint cellStyleId = 0;
-              // A gap cell inherits the upper row's style only when the cell lies inside a
-              // recorded merged range; otherwise it gets style 0.
-              if (IsMargedCell((int)Row.RowIndex.Value - 1, x))
+              if (IsExist(x) == false)
               {
-                cellStyleId = GetCellStyleId(UpperRow, x);
+                uint cellStyleId = 0;
+                // A gap cell inherits the upper row's style only when the cell lies inside a
+                // recorded merged range; otherwise it gets style 0.
+                if (IsMargedCell((int)Row.RowIndex.Value - 1, x))
+                {
+                  cellStyleId = GetCellStyleId(UpperRow, x);
+                }
+                Cell cell = new Cell { CellReference = Tools.ColumnNo2Alphabet(x + 1) + Convert.ToString(RowNo),
+                  StyleIndex = cellStyleId };
+                // The post-increment steps past the inserted cell, so the next iteration reads the
+                // cell that was at iCol before the insert.
+                Row.InsertAt(cell, iCol++);
               }
-              Cell cell = new Cell { CellReference = Tools.ColumnNo2Alphabet(x + 1) + Convert.ToString(RowNo),
-                StyleIndex = cellStyleId };
-              // The post-increment steps past the inserted cell, so the next iteration reads the
-              // cell that was at iCol before the insert.
-              Row.InsertAt(cell, iCol++);
             }
           }
           col = c;
@@ -326,7 +328,7 @@ namespace Pdf2XlsxConverter
     /// </summary>
     private bool IsMargedCell(int rowIndex, int columnIndex)
     {
-      for (int i = 0; i < PdfMergedCells.Count; i++)
+      for (int i = 0; PdfMergedCells != null && i < PdfMergedCells.Count; i++)
       {
         NorneVikCell mc = PdfMergedCells[i];
         if (mc.StartColumn <= columnIndex && columnIndex <= mc.EndColumn &&

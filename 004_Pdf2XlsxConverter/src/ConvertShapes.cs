@@ -120,6 +120,7 @@ namespace Pdf2XlsxConverter
                     imageType = GetImageType(content);
                     break;
                 }
+                content = null;
             }
 
             // IDが大きすぎる場合は何もしない
@@ -167,7 +168,7 @@ namespace Pdf2XlsxConverter
 
                     // FileMode.Open throws if the catalog path does not exist. The catch below
                     // logs the message and rethrows the same exception.
-                    using (FileStream fileStream = new FileStream(imagePath, FileMode.Open))
+                    using (FileStream fileStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read))
                     {
                         ImagePart!.FeedData(fileStream);
                     }
@@ -539,7 +540,7 @@ namespace Pdf2XlsxConverter
             {
                 VerticalOverflow = A.TextVerticalOverflowValues.Clip,
                 HorizontalOverflow = A.TextHorizontalOverflowValues.Clip,
-                Vertical = A.TextVerticalValues.EastAsianVetical,
+                Vertical = PdfShape!.getWritingMode() ? A.TextVerticalValues.EastAsianVetical : A.TextVerticalValues.Horizontal,
                 Wrap = A.TextWrappingValues.Square,
                 RightToLeftColumns = false,
                 Anchor = TextAnchoringTypeValues.Top,
@@ -568,7 +569,6 @@ namespace Pdf2XlsxConverter
                     };
 
                     var pdfStyleRun = PdfWorkbook!.FindRunStyle(pdfRun.getSid());
-                    var pdfRunFont = pdfStyleRun!.getFont();
 
                     // The default size set here applies only if the run has no style. Otherwise it
                     // is replaced by the font size at the end of the styled branch.
@@ -582,6 +582,7 @@ namespace Pdf2XlsxConverter
 
                     if (pdfStyleRun != null)
                     {
+                        var pdfRunFont = pdfStyleRun.getFont();
                         // フォント名設定
                         string fontName;
                         // An empty font name falls back to the default Japanese font, so the
@@ -626,21 +627,16 @@ namespace Pdf2XlsxConverter
                         var color = pdfRunFont.getColor().getRgb();
                         var colorHex = Tools.ConvertRgbRestrict(color);
                         // Black gets no fill, so the run uses the Dark1 font colour from the shape
-                        // style. Only other colours are written as an explicit hex fill.
+                        // style. Only other colours are written, as an RRGGBB fill without the alpha pair.
                         if (colorHex != P2XConst.ColorBlack)
                         {
                             var solidFill = new A.SolidFill
                             {
                                 RgbColorModelHex = new A.RgbColorModelHex()
                                 {
-                                    Val = colorHex
+                                    Val = colorHex.Value!.Substring(2)
                                 }
                             };
-                            var schemeColor = new A.SchemeColor()
-                            {
-                                Val = A.SchemeColorValues.Accent1
-                            };
-                            solidFill.Append(schemeColor);
                             runProperties.Append(solidFill);
                         }
                         // フォントサイズ

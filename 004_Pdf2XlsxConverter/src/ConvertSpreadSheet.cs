@@ -151,7 +151,7 @@ namespace Pdf2XlsxConverter
                     // Transform returns the last row a shape reaches. Padding happens only when
                     // that row lies past the current data. This runs after MergeCells was
                     // appended, and the added rows follow the existing ones in order.
-                    if(maxRowIndex > SheetData.ChildElements.Count)
+                    if(maxRowIndex >= SheetData.ChildElements.Count)
                     {
                         AppendWhiteLine(maxRowIndex);
                     }
@@ -185,6 +185,7 @@ namespace Pdf2XlsxConverter
             // FitToPage makes Excel use the FitToWidth/FitToHeight values set later in PageSetup.
             PageSetupProperties pageSetupProperties1 = new PageSetupProperties() { FitToPage = true };
             sheetProperties.Append(pageSetupProperties1);
+            WorksheetPart.Worksheet.Append(sheetProperties);
 
             //SheetDimension
             string dimensionString = "A1:" + Tools.ColumnNo2Alphabet(columnCount) + Convert.ToString(rowCount);

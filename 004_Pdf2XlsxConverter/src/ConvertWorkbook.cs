@@ -199,8 +199,8 @@ namespace Pdf2XlsxConverter
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                // The message is printed and the exception rethrown, so Document is not closed on
-                // failure.
+                // The message is printed, Document is closed and the exception rethrown.
+                Document?.Dispose();
                 throw;
             }
         }

@@ -20,6 +20,7 @@ namespace TblAHPDFXXML11Engine
         {
             public double L, T, R, B, Size;
             public string Text = "", Style = "";
+            public bool Vertical;
         }
 
         private class Cell
@@ -164,6 +165,7 @@ namespace TblAHPDFXXML11Engine
             foreach (Item item in turned)
             {
                 sheet.Add(new XElement("frame", new XAttribute("frame-type", "textbox"), Rect(item.L, item.T, item.R, item.B), new XAttribute("page-no", pageNo),
+                    new XAttribute("writing-mode", item.Vertical),
                     RunElement(item.Text, item.Style, item.L, item.T, item.R, item.B, null)));
             }
             package.AddSheet(sheet);
@@ -314,9 +316,11 @@ namespace TblAHPDFXXML11Engine
                 double size = group[0].PointSize;
                 double padX = turn == TextOrientation.Rotate180 ? size * 0.2 : 0;
                 double padY = turn == TextOrientation.Rotate180 ? 0 : size * 0.2;
-                items.Add(NewItem(string.Concat(ordered.Select(l => l.Value)).Trim(), group.First(l => !string.IsNullOrWhiteSpace(l.Value)),
+                Item item = NewItem(string.Concat(ordered.Select(l => l.Value)).Trim(), group.First(l => !string.IsNullOrWhiteSpace(l.Value)),
                     group.Min(l => l.BoundingBox.Left) - padX, group.Max(l => l.BoundingBox.Top) + padY,
-                    group.Max(l => l.BoundingBox.Right) + padX, group.Min(l => l.BoundingBox.Bottom) - padY));
+                    group.Max(l => l.BoundingBox.Right) + padX, group.Min(l => l.BoundingBox.Bottom) - padY);
+                item.Vertical = turn != TextOrientation.Rotate180;
+                items.Add(item);
             }
             return items;
         }
