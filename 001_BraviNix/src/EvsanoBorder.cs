@@ -53,13 +53,13 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
-                        if (((System.Xml.XmlElement)(node)).LocalName == "color")
+                        if (elem.LocalName == "color")
                         {
                             // If several color children appear, each one overwrites the previous,
                             // so the last one wins.
-                            m_color.load(((System.Xml.XmlElement)(node)));
+                            m_color.load(elem);
                         }
                     }
                     node = node.NextSibling;

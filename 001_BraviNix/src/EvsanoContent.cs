@@ -100,12 +100,12 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
-                        if (((System.Xml.XmlElement)(node)).LocalName == "content")
+                        if (elem.LocalName == "content")
                         {
                             EvsanoContent content = new EvsanoContent();
-                            content.load(((System.Xml.XmlElement)(node)));
+                            content.load(elem);
                             m_contentList.Add(content);
                         }
                     }

@@ -95,13 +95,13 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
                         // Only direct sheet children are read; sheets nested deeper are ignored.
-                        if (((System.Xml.XmlElement)(node)).LocalName == "sheet")
+                        if (elem.LocalName == "sheet")
                         {
                             EvsanoSheet sheet = new EvsanoSheet();
-                            sheet.load(((System.Xml.XmlElement)(node)));
+                            sheet.load(elem);
                             m_sheetList.Add(sheet);
                         }
                     }

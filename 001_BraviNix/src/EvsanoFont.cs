@@ -107,19 +107,19 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
                         // Matching is on the local name only, so a namespace prefix on color or
                         // back-color does not matter.
-                        switch (((System.Xml.XmlElement)(node)).LocalName)
+                        switch (elem.LocalName)
                         {
                             // Repeated colour children overwrite each other, so the last one wins;
                             // a missing one leaves the previous values.
                             case "color":
-                                m_color.load(((System.Xml.XmlElement)(node)));
+                                m_color.load(elem);
                                 break;
                             case "back-color":
-                                m_back_color.load(((System.Xml.XmlElement)(node)));
+                                m_back_color.load(elem);
                                 break;
                         }
                     }

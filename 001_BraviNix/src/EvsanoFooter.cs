@@ -54,13 +54,13 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
                         // Only direct frame children are kept, in document order.
-                        if (((System.Xml.XmlElement)(node)).LocalName == "frame")
+                        if (elem.LocalName == "frame")
                         {
                             EvsanoFrame frame = new EvsanoFrame();
-                            frame.load(((System.Xml.XmlElement)(node)));
+                            frame.load(elem);
                             m_frameList.Add(frame);
                         }
                     }

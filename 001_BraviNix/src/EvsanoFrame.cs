@@ -137,12 +137,12 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
-                        if (((System.Xml.XmlElement)(node)).LocalName == "run")
+                        if (elem.LocalName == "run")
                         {
                             EvsanoRun ru = new EvsanoRun();
-                            ru.load(((System.Xml.XmlElement)(node)));
+                            ru.load(elem);
                             m_runList.Add(ru);
                         }
                     }

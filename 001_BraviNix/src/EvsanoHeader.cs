@@ -53,13 +53,13 @@ namespace BraviNix
             {
                 if (node != null)
                 {
-                    if ((node as System.Xml.XmlElement) != null)
+                    if (node is System.Xml.XmlElement elem)
                     {
                         // Only direct frame children are kept; other elements are skipped.
-                        if (((System.Xml.XmlElement)(node)).LocalName == "frame")
+                        if (elem.LocalName == "frame")
                         {
                             EvsanoFrame frame = new EvsanoFrame();
-                            frame.load(((System.Xml.XmlElement)(node)));
+                            frame.load(elem);
                             m_frameList.Add(frame);
                         }
                     }
