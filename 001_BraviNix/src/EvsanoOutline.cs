@@ -59,7 +59,7 @@ namespace BraviNix
             this.m_title = val.m_title;
         }
 
-        public EvsanoOutline styleClone()
+        public EvsanoOutline Clone()
         {
             return (EvsanoOutline)this.MemberwiseClone();
         }
@@ -67,7 +67,7 @@ namespace BraviNix
         /// <summary>
         /// The title is kept as written, and an absent title attribute yields an empty string.
         /// </summary>
-        public void styleLoad(XmlElement currentElem)
+        public void load(XmlElement currentElem)
         {
             NoExcptionParse parse = new NoExcptionParse();
             string strValue = currentElem.GetAttribute("outline-id", currentElem.NamespaceURI);

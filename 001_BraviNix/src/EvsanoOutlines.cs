@@ -95,7 +95,7 @@ namespace BraviNix
                 {
                     //处理子元素：outline
                     EvsanoOutline outlineVal = new EvsanoOutline();
-                    outlineVal.styleLoad(subElem);
+                    outlineVal.load(subElem);
                     // Two outlines with the same id, including two lacking a numeric id (both 0),
                     // make Add throw.
                     m_outlineDic.Add(outlineVal.getId(), outlineVal);

@@ -79,9 +79,9 @@ namespace BraviNix
                 if (subElem != null && subElem.LocalName == "cell")
                 {
                     //处理：单元格
-                    EvsanoCell hsFont = new EvsanoCell();
-                    hsFont.load(subElem);
-                    m_cellList.Add(hsFont);
+                    EvsanoCell cell = new EvsanoCell();
+                    cell.load(subElem);
+                    m_cellList.Add(cell);
                 }
                 currentNode = currentNode.NextSibling;
             } while (true);

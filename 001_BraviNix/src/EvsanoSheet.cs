@@ -44,8 +44,7 @@ namespace BraviNix
             DumpHelper.dump(level + 1, "m_table_columnList.Count:" + m_table_columnList.Count.ToString());
             for (int i = 0; i < m_table_columnList.Count; i++)
             {
-                float strValue = m_table_columnList[i];
-                DumpHelper.dump(level + 1, "m_table_column:" + strValue.ToString());
+                DumpHelper.dump(level + 1, "m_table_column:" + m_table_columnList[i].ToString());
             }
             DumpHelper.dump(level + 1, "m_rowList.Count:" + m_rowList.Count.ToString());
             for (int i = 0; i < m_rowList.Count; i++)
@@ -174,16 +173,16 @@ namespace BraviNix
                     else if (localName == "row")
                     {
                         //处理：行
-                        EvsanoRow hsTextLine = new EvsanoRow();
-                        hsTextLine.load(subElem);
-                        m_rowList.Add(hsTextLine);
+                        EvsanoRow row = new EvsanoRow();
+                        row.load(subElem);
+                        m_rowList.Add(row);
                     }
                     else if (localName == "frame")
                     {
                         //处理：框
-                        EvsanoFrame hsFrame = new EvsanoFrame();
-                        hsFrame.load(subElem);
-                        m_frameList.Add(hsFrame);
+                        EvsanoFrame frame = new EvsanoFrame();
+                        frame.load(subElem);
+                        m_frameList.Add(frame);
                     }
                     else
                     {
@@ -244,7 +243,7 @@ namespace BraviNix
         /// </summary>
         public float getColumn(int index)
         {
-            return (float)m_table_columnList[index];
+            return m_table_columnList[index];
         }
 
         public int getNumberOfRow()

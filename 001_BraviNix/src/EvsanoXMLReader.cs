@@ -86,21 +86,21 @@ namespace BraviNix
             System.Xml.XmlNode node = currentElem.FirstChild;
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
-                string localName = parentXmlElem.LocalName;
+                string localName = childElem.LocalName;
                 if (localName == "border-ru")
                 {
-                    m_border_ru.load(parentXmlElem);
+                    m_border_ru.load(childElem);
                 }
                 else if (localName == "border-rd")
                 {
-                    m_border_rd.load(parentXmlElem);
+                    m_border_rd.load(childElem);
                 }
                 else if (localName == "mesh")
                 {
-                    m_mesh.load(parentXmlElem);
+                    m_mesh.load(childElem);
                 }
             }
         }
@@ -263,17 +263,17 @@ namespace BraviNix
             // into the same object.
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
-                string localName = parentXmlElem.LocalName;
+                string localName = childElem.LocalName;
                 if (localName == "font")
                 {
-                    m_font.load(parentXmlElem);
+                    m_font.load(childElem);
                 }
                 else if (localName == "stroke")
                 {
-                    m_stroke.load(parentXmlElem);
+                    m_stroke.load(childElem);
                 }
             }
         }
@@ -399,12 +399,12 @@ namespace BraviNix
             System.Xml.XmlNode node = currentElem.FirstChild;
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
-                if (parentXmlElem.LocalName == "mesh")
+                if (childElem.LocalName == "mesh")
                 {
-                    m_mesh.load(parentXmlElem);
+                    m_mesh.load(childElem);
                 }
             }
         }
@@ -484,12 +484,12 @@ namespace BraviNix
             System.Xml.XmlNode node = currentElem.FirstChild;
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
-                if (parentXmlElem.LocalName == "mesh")
+                if (childElem.LocalName == "mesh")
                 {
-                    m_mesh.load(parentXmlElem);
+                    m_mesh.load(childElem);
                 }
             }
         }
@@ -552,21 +552,21 @@ namespace BraviNix
             System.Xml.XmlNode node = currentElem.FirstChild;
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
-                string localName = parentXmlElem.LocalName;
+                string localName = childElem.LocalName;
                 if (localName == "mesh")
                 {
-                    m_mesh.load(parentXmlElem);
+                    m_mesh.load(childElem);
                 }
                 else if (localName == "font")
                 {
-                    m_font.load(parentXmlElem);
+                    m_font.load(childElem);
                 }
                 else if (localName == "stroke")
                 {
-                    m_stroke.load(parentXmlElem);
+                    m_stroke.load(childElem);
                 }
             }
         }
@@ -750,23 +750,23 @@ namespace BraviNix
             System.Xml.XmlNode node = currentElem.FirstChild;
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
                 // Only direct children named "style" are read. Other elements and all non-element
                 // nodes such as text, whitespace and comments are skipped.
-                if (parentXmlElem.LocalName != "style")
+                if (childElem.LocalName != "style")
                     continue;
                 // Both attributes are looked up in the element's own namespace URI. GetAttribute
                 // returns an empty string, not null, when the attribute is absent.
-                string styleType = parentXmlElem.GetAttribute("style-type", parentXmlElem.NamespaceURI);
-                string styleName = parentXmlElem.GetAttribute("name", parentXmlElem.NamespaceURI);
+                string styleType = childElem.GetAttribute("style-type", childElem.NamespaceURI);
+                string styleName = childElem.GetAttribute("name", childElem.NamespaceURI);
                 // A style-type value that matches none of these branches is ignored without error.
                 // Matching is exact and case-sensitive, so "Page" is not "page".
                 if (styleType == "page")
                 {
                     EvsanoStylePage page = new EvsanoStylePage();
-                    page.load(parentXmlElem);
+                    page.load(childElem);
                     // Dictionary.Add throws ArgumentException on a repeated key. A second style
                     // with the same name and the same style-type therefore aborts the load, with
                     // the dictionaries only partly filled. The same name under two different types
@@ -776,49 +776,49 @@ namespace BraviNix
                 else if (styleType == "section")
                 {
                     EvsanoStyleSection section = new EvsanoStyleSection();
-                    section.load(parentXmlElem);
+                    section.load(childElem);
                     m_styleSectionDic.Add(styleName, section);
                 }
                 else if (styleType == "frame")
                 {
                     EvsanoStyleFrame frame = new EvsanoStyleFrame();
-                    frame.load(parentXmlElem);
+                    frame.load(childElem);
                     m_styleFrameDic.Add(styleName, frame);
                 }
                 else if (styleType == "p")
                 {
                     EvsanoStyleParagraph p = new EvsanoStyleParagraph();
-                    p.load(parentXmlElem);
+                    p.load(childElem);
                     m_styleParagraphDic.Add(styleName, p);
                 }
                 else if (styleType == "run")
                 {
                     EvsanoStyleRun run = new EvsanoStyleRun();
-                    run.load(parentXmlElem);
+                    run.load(childElem);
                     m_styleRunDic.Add(styleName, run);
                 }
                 else if (styleType == "table")
                 {
                     EvsanoStyleTable table = new EvsanoStyleTable();
-                    table.load(parentXmlElem);
+                    table.load(childElem);
                     m_styleTableDic.Add(styleName, table);
                 }
                 else if (styleType == "row")
                 {
                     EvsanoStyleRow row = new EvsanoStyleRow();
-                    row.load(parentXmlElem);
+                    row.load(childElem);
                     m_styleRowDic.Add(styleName, row);
                 }
                 else if (styleType == "cell")
                 {
                     EvsanoStyleCell cell = new EvsanoStyleCell();
-                    cell.load(parentXmlElem);
+                    cell.load(childElem);
                     m_styleCellDic.Add(styleName, cell);
                 }
                 else if (styleType == "pageno")
                 {
                     EvsanoStylePageNo pageno = new EvsanoStylePageNo();
-                    pageno.load(parentXmlElem);
+                    pageno.load(childElem);
                     m_stylePageNoDic.Add(styleName, pageno);
                 }
             }
@@ -962,12 +962,12 @@ namespace BraviNix
             System.Xml.XmlNode node = currentElem.FirstChild;
             for (; node != null; node = node.NextSibling)
             {
-                System.Xml.XmlElement parentXmlElem = node as System.Xml.XmlElement;
-                if (parentXmlElem == null)
+                System.Xml.XmlElement childElem = node as System.Xml.XmlElement;
+                if (childElem == null)
                     continue;
-                if (parentXmlElem.LocalName == "mesh")
+                if (childElem.LocalName == "mesh")
                 {
-                    m_mesh.load(parentXmlElem);
+                    m_mesh.load(childElem);
                 }
             }
         }
@@ -1028,22 +1028,22 @@ namespace BraviNix
             EvsanoContents contents = getContents();
             // The style entry is always loaded, with no emptiness check, unlike the outline entry
             // below.
-            EvsanoContent contenStyle = contents.getContentFileType("STYLE");
+            EvsanoContent contentStyle = contents.getContentFileType("STYLE");
             // Path.Combine returns the href unchanged when it is already rooted, so absolute hrefs
             // in the manifest are used as they stand.
-            string styleFilePath = Path.Combine(m_dir, contenStyle.getHref());
+            string styleFilePath = Path.Combine(m_dir, contentStyle.getHref());
             m_StyleXml.load(styleFilePath);
-            EvsanoContent contenOutline = contents.getContentFileType("OUTLINE");
+            EvsanoContent contentOutline = contents.getContentFileType("OUTLINE");
             // The outline file is optional. With an empty href the outline reader is left in its
             // constructed state, and getOutlines still returns its (unloaded) object.
-            if (contenOutline.getHref().Length > 0)
+            if (contentOutline.getHref().Length > 0)
             {
-                string outlineFilePath = Path.Combine(m_dir, contenOutline.getHref());
+                string outlineFilePath = Path.Combine(m_dir, contentOutline.getHref());
                 m_OutlineXml.load(outlineFilePath);
             }
             // The document is loaded last, after styles and outline are already in place.
-            EvsanoContent contenDocument = contents.getContentFileType("DOCUMENT");
-            string documentFilePath = Path.Combine(m_dir, contenDocument.getHref());
+            EvsanoContent contentDocument = contents.getContentFileType("DOCUMENT");
+            string documentFilePath = Path.Combine(m_dir, contentDocument.getHref());
             m_DocumentXml.load(documentFilePath);
         }
 
