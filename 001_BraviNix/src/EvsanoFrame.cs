@@ -73,7 +73,6 @@ namespace BraviNix
             m_sid = val.m_sid;
             m_fileid = val.m_fileid;
             m_frame_type = val.m_frame_type;
-            m_sid = val.m_sid;
             m_pageno = val.m_pageno;
             m_strno = val.m_strno;
             m_openo = val.m_openo;

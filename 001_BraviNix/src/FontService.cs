@@ -177,12 +177,11 @@ namespace BraviNix
             this.backColor = ahfont.getBackColor();
 
             FontStyle style = FontStyle.Regular;
-            Font font = null;
 
             // The size here only affects the GDI charset read from the font, not any layout value.
             float sizeF = 10;
 
-            font = new Font(this.fontName, sizeF, style, GraphicsUnit.Point);
+            Font font = new Font(this.fontName, sizeF, style, GraphicsUnit.Point);
 
             this.charSet = font.GdiCharSet;
             font.Dispose();
@@ -211,7 +210,6 @@ namespace BraviNix
             float height = emSize * (strLen + 1) * 2;
 
             FontStyle style = FontStyle.Regular;
-            Font font = null;
 
             if (this.getBold())
             {
@@ -223,9 +221,9 @@ namespace BraviNix
                 style |= FontStyle.Italic;
             }
 
-            font = new Font(this.fontName, emSize, style, GraphicsUnit.Point);
+            Font font = new Font(this.fontName, emSize, style, GraphicsUnit.Point);
 
-            Size mesureSize = new Size((int)(width), (int)height);
+            Size mesureSize = new Size((int)width, (int)height);
             double width1 = TextRenderer.MeasureText(testStr, font, mesureSize, TextFormatFlags.NoPadding).Width;
             font.Dispose();
             // MeasureText returns pixels; dividing by DPI and multiplying by 72 gives points, e.g.

@@ -114,19 +114,12 @@ namespace BraviNix
 		/// </summary>
 		private bool isNumeric(string val)
 		{
-			byte a;
-			short b;
-			int c;
-			long d;
-			float e;
-			double f;
-
-			return byte.TryParse(val, out a) ||
-				   short.TryParse(val, out b) ||
-				   int.TryParse(val, out c) ||
-				   long.TryParse(val, out d) ||
-				   float.TryParse(val, out e) ||
-				   double.TryParse(val, out f);
+			return byte.TryParse(val, out _) ||
+				   short.TryParse(val, out _) ||
+				   int.TryParse(val, out _) ||
+				   long.TryParse(val, out _) ||
+				   float.TryParse(val, out _) ||
+				   double.TryParse(val, out _);
 		}
 	}
 }
