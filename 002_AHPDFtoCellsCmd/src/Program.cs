@@ -83,15 +83,14 @@ namespace AHPDFtoCellsCmd
                 // フォルダが存在するかどうか
                 if (!Directory.Exists(cmdOption.XlsxPath))
                 {
-                    DisplayMessage(Constants.Fatal + "出力先フォルダーが不正です。");
+                    DisplayMessage(Constants.Fatal + Constants.InvalidXlsxFolder);
                     return -1;     // 異常処理
                 }
                 // フォルダ内の全ファイルをループ
                 retValue = 0;
                 foreach (string filePath in Directory.GetFiles(cmdOption.PdfPath))
                 {
-                    string fileNameWithoutExtension;
-                    fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filePath);
+                    string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filePath);
                     // 出力ファイル名（フルパス）
                     string xlsxFilePath = Path.Combine(cmdOption.XlsxPath, fileNameWithoutExtension + ".xlsx");
 
@@ -111,14 +110,13 @@ namespace AHPDFtoCellsCmd
         // パラメータの文字とチェック対象の文字を比較
         private static bool ParameterCheck(string cstr, string param)
         {
-            string tgtstr = cstr;
-            if (tgtstr.Length != param.Length) // 文字列の長さが異なる
+            if (cstr.Length != param.Length) // 文字列の長さが異なる
             {
                 return false;
             }
             // パラメータ文字列が"abcd"のとき OK "ABCD" "aBcD" NG 
             // パラメータ文字列は必ず 小文字と定義。
-            if (tgtstr.ToLower() != param) // 小文字に変換して比較
+            if (cstr.ToLower() != param) // 小文字に変換して比較
             {
                 return false;
             }
@@ -136,8 +134,7 @@ namespace AHPDFtoCellsCmd
                 // Substring(0, 1) throw here, because nothing guards against it.
                 if (argString.Substring(0, 1) == "-" || argString.Substring(0, 1) == "/")
                 {
-                    string tstr = argString;
-                    str = tstr.Substring(1, (tstr.Length - 1));
+                    str = argString.Substring(1, argString.Length - 1);
 
                     // The "if (++i < args.Length)" pattern takes the next argument as the value,
                     // whatever it looks like. For example, "-d -o" stores "-o" as the PDF path.
@@ -435,7 +432,7 @@ namespace AHPDFtoCellsCmd
                         {
                             try
                             {
-                                int pagevalue = Int32.Parse(cstr[j]);
+                                Int32.Parse(cstr[j]);
                             }
                             catch (System.Exception e) when (e is System.FormatException || e is System.OverflowException)
                             {
@@ -488,7 +485,7 @@ namespace AHPDFtoCellsCmd
                 MessageParameterIllegalValue("chwtxt:red green blueの値を正しく指定してください。");
                 return false;
             }
-            string numString = colorString.Substring(1, (len - 1));
+            string numString = colorString.Substring(1, len - 1);
             // The flag is set before the number is parsed, but a parse failure ends the whole run
             // anyway.
             cmdOption.ChangeWhiteTextColor = true;
@@ -609,8 +606,7 @@ namespace AHPDFtoCellsCmd
             }
 
             // The library receives the folder that contains this executable.
-            string processPath = GetProcessPath();
-            ptc.SetEnvironment(processPath);
+            ptc.SetEnvironment(GetProcessPath());
 
             // The header is printed before conversion, so it appears even when conversion fails.
             BeginMessage(pdfPath, outPath);
@@ -622,18 +618,14 @@ namespace AHPDFtoCellsCmd
                 ptc.GetConvertingError(retWarn);
                 foreach (WarningMessage warnObj in retWarn)
                 {
-                    string printString = "WARNING:" + "Error Code :";
-                    int warningCode = warnObj.GetErrorCode();
-                    DisplayMessage(printString + warningCode.ToString());
-                    DisplayMessage("WARNING:" + warnObj.GetErrorMessage());
+                    DisplayMessage(Constants.Warning + Constants.ErrorCode + warnObj.GetErrorCode().ToString());
+                    DisplayMessage(Constants.Warning + warnObj.GetErrorMessage());
                 }
             }
             catch (PtCException ptcException)
             {
-                string printString = "FATAL:" + "Error Code :";
-                int cmdErrCode = ptcException.GetErrorCode();
-                DisplayMessage(printString + cmdErrCode.ToString());
-                DisplayMessage("FATAL:" + ptcException.GetErrorMessage());
+                DisplayMessage(Constants.Fatal + Constants.ErrorCode + ptcException.GetErrorCode().ToString());
+                DisplayMessage(Constants.Fatal + ptcException.GetErrorMessage());
                 return -1;
             }
 
@@ -666,29 +658,26 @@ namespace AHPDFtoCellsCmd
         private static int DisplayVersion()
         {
             PdfToCellsObj ptc = new PdfToCellsObj();
-            string processPath = GetProcessPath();
-            ptc.SetEnvironment(processPath);
+            ptc.SetEnvironment(GetProcessPath());
             try
             {
                 Console.Write(ptc.GetVersionString());
             }
             catch (PtCException ptcException)
             {
-                string printString = "FATAL:" + "Error Code :";
-                int iErrCode = ptcException.GetErrorCode();
-                DisplayMessage(printString + iErrCode.ToString());
-                DisplayMessage("FATAL:" + ptcException.GetErrorMessage());
+                DisplayMessage(Constants.Fatal + Constants.ErrorCode + ptcException.GetErrorCode().ToString());
+                DisplayMessage(Constants.Fatal + ptcException.GetErrorMessage());
                 return -1;
             }
             return 0;
         }
         private static void MessageParameterIllegalValue(string str)
         {
-            DisplayMessage(Constants.Fatal + "パラメータエラー :-" + str + " :パラメータの値に誤りがあります。");
+            DisplayMessage(Constants.Fatal + Constants.ParameterError + "-" + str + " :" + Constants.ErrorParameterValue);
         }
         private static void MessageParameterNoValue(string str)
         {
-            DisplayMessage(Constants.Fatal + "パラメータエラー :-" + str + " :パラメータの値が設定されていません。");
+            DisplayMessage(Constants.Fatal + Constants.ParameterError + "-" + str + " :" + Constants.NotParameterValue);
         }
         /// <summary>
         /// Strips the file name from the full executable path, keeping the trailing separator.
