@@ -37,52 +37,51 @@ namespace MiroRex
                 }
                 DirectoryInfo tmpDir = new DirectoryInfo(TempDir);
 
-                // Bits follow CONVOPT. CONVERT_EMF (512) and USE_IDOGRAFICSPACE (0x4000) are
-                // always set; the rest come from tblOption.
+                // CONVERT_EMF and USE_IDOGRAFICSPACE are always set; the rest come from tblOption.
                 int option = 0;
-                option |= 512;
-                option |= 0x4000;
+                option |= (int)CONVOPT.CONVERT_EMF;
+                option |= (int)CONVOPT.USE_IDOGRAFICSPACE;
                 if (tblOption.IsSheetMerge)
                 {
-                    option |= 2;
+                    option |= (int)CONVOPT.SHEET_MERGE;
                 }
 
                 if (tblOption.IsNoImage)
                 {
-                    option |= 64;
+                    option |= (int)CONVOPT.NOT_CONVERT_SHAP;
                 }
                 if (tblOption.IsVerticalCellMerge)
                 {
-                    option |= 128;
+                    option |= (int)CONVOPT.MERGE_VERTICAL_CELL;
                 }
                 if (tblOption.IsTextBox)
                 {
-                    option |= 256;
+                    option |= (int)CONVOPT.CONVERT_VERTICALTEXT_TEXTBOX;
                 }
                 if (tblOption.IgnoreCopyProtect)
                 {
-                    option |= 1024;
+                    option |= (int)CONVOPT.IGNORE_COPY_RROTECTION;
                 }
                 if (tblOption.IsClippingText)
                 {
-                    option |= 2048;
+                    option |= (int)CONVOPT.CLIPPING_TEXT;
                 }
                 if (tblOption.IsClippingTextAndAdd)
                 {
-                    option |= 4096;
+                    option |= (int)CONVOPT.CLIPPING_TEXT_AND_ADD;
                 }
 
                 if (tblOption.IsNotUseAlignment)
                 {
-                    option |= 32;
+                    option |= (int)CONVOPT.NOT_USE_ALIGNMENT;
                 }
                 if (tblOption.IsNotUseIndent)
                 {
-                    option |= 8192;
+                    option |= (int)CONVOPT.NOT_USE_INDENT;
                 }
                 if (tblOption.IsNoAdjustLineHeight)
                 {
-                    option |= 32768;
+                    option |= (int)CONVOPT.NO_ADJUST_LINE_HEIGHT;
                 }
 
 
@@ -111,9 +110,6 @@ namespace MiroRex
             }
         }
 
-        /// <summary>
-        /// Transform uses numeric literals rather than these names, so both must change together.
-        /// </summary>
         public enum CONVOPT
         {
             PAGE_TO_SHEET = 0x00000001,
