@@ -25,8 +25,8 @@ namespace MiroRex
             // Parts are separated by commas. int.Parse accepts surrounding spaces, so "1, 3"
             // works. Repeated or overlapping parts add the same page again.
             string[] set_page_strings = pageString.Split(',');
-            int page_from;
-            int page_to = 0;
+            int page_value;
+            int page_start = 0;
             int page_no;
             int page_end = 0;
             int temp;
@@ -44,9 +44,9 @@ namespace MiroRex
                         {
                             try
                             {
-                                // The first pass (i = 0) parses the start, kept in page_to. The
+                                // The first pass (i = 0) parses the start, kept in page_start. The
                                 // second pass (i = 1) parses the end, kept in page_end.
-                                page_from = int.Parse(start_to_end[i]);
+                                page_value = int.Parse(start_to_end[i]);
                             }
                             catch (Exception e) when (e is FormatException || e is OverflowException)
                             {
@@ -62,33 +62,33 @@ namespace MiroRex
                             {
                                 // A start of 0 means page 1 and an end of 0 means the last page,
                                 // so "0-0" selects the whole document.
-                                if (page_from == 0)
+                                if (page_value == 0)
                                 {
-                                    page_to = 1;
+                                    page_start = 1;
                                 }
                                 else
                                 {
-                                    page_to = page_from;
+                                    page_start = page_value;
                                 }
                             }
                             if (i == 1)
                             {
-                                if (page_from == 0)
+                                if (page_value == 0)
                                 {
                                     page_end = docInfo.MaxPage;
                                 }
                                 else
                                 {
-                                    page_end = page_from;
+                                    page_end = page_value;
                                 }
                             }
                         }
                         // Reversed bounds are swapped with a warning: "5-2" gives pages 2 to 5.
-                        if (page_to > page_end)
+                        if (page_start > page_end)
                         {
                             AddWarningErrorList(tblOption, ErrorCode.IferrIllegalPageno);
-                            temp = page_to;
-                            page_to = page_end;
+                            temp = page_start;
+                            page_start = page_end;
                             page_end = temp;
                         }
                         if (page_end > docInfo.MaxPage)
@@ -98,13 +98,13 @@ namespace MiroRex
                         }
                         // Reached only when both bounds exceeded MaxPage. With MaxPage 10, "12-15"
                         // becomes pages 1 to 10.
-                        if (page_to > docInfo.MaxPage)
+                        if (page_start > docInfo.MaxPage)
                         {
                             AddWarningErrorList(tblOption, ErrorCode.IferrIllegalPageno);
-                            page_to = 1;
+                            page_start = 1;
                         }
 
-                        for (int p = page_to; p <= page_end; p++)
+                        for (int p = page_start; p <= page_end; p++)
                         {
                             OptPages opt_pages = new OptPages { PageNo = p };
                             PagesList.Add(opt_pages);
