@@ -65,8 +65,7 @@ namespace MiroRex
         /// </summary>
         public string CodeToMessage(ErrorCode errCode, string? addMessage)
         {
-            string message = "";
-            message = ErrorMessageDictionary[errCode];
+            string message = ErrorMessageDictionary[errCode];
             if (addMessage is not null)
             {
                 message += "\n"+addMessage;

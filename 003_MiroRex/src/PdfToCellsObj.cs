@@ -521,9 +521,7 @@ namespace MiroRex
                 }
                 for (int i = 0; i < range.PagesList.Count; i++)
                 {
-                    OptPages pages = new OptPages();
-                    pages = range.PagesList[i];
-                    opt.PagesList.Add(pages);
+                    opt.PagesList.Add(range.PagesList[i]);
                 }
             }
 

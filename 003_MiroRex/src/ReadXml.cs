@@ -82,9 +82,7 @@ namespace MiroRex
                                 // tblOption.PagesList, so entries already in the list are kept.
                                 for (int i = 0; i < pageRange.PagesList.Count; i++)
 								{
-									var optPage = new OptPages();
-									optPage = pageRange.PagesList[i];
-									tblOption.PagesList.Add(optPage);
+									tblOption.PagesList.Add(pageRange.PagesList[i]);
 								}
                             }
                         }
@@ -152,7 +150,7 @@ namespace MiroRex
                             tblOption.IsConvFontW = !GetOnOff(element.Attribute(Tags.NotUseFontWidth).Value);
                         }
 						// chwcolor tag
-						foreach (var chwcolor in element.Elements(Tags.ChangeWhiteColor).Select(item => item))
+						foreach (var chwcolor in element.Elements(Tags.ChangeWhiteColor))
                         {
                             try {
                                 tblOption.Red = int.Parse(chwcolor.Attribute(Tags.Red).Value);
@@ -180,7 +178,7 @@ namespace MiroRex
                             }
                         }
                         // minline tag
-						foreach (var minline in element.Elements(Tags.MinLineLength).Select(item => item))
+						foreach (var minline in element.Elements(Tags.MinLineLength))
                         {
                             try {
                                 tblOption.MinVlineValue = float.Parse(minline.Attribute(Tags.VValue).Value);
@@ -214,7 +212,7 @@ namespace MiroRex
                         {
 							// At most one tables element is allowed. A second one is an input
 							// error.
-							var tables = element.Elements(Tags.Tables).Select(item => item);
+							var tables = element.Elements(Tags.Tables);
 							if (tables.ToList().Count > 1)
 							{
 								PtCException ptcException = new PtCException();
@@ -244,7 +242,7 @@ namespace MiroRex
 								}
 
 								// table tag
-								var tableList = tableslist.Elements(Tags.Table).Select(item => item);
+								var tableList = tableslist.Elements(Tags.Table);
 								int cntTable = 0;
 								foreach (var table in tableList)
 								{
@@ -255,7 +253,7 @@ namespace MiroRex
 									}
 
 									// range tag
-									var ranges = table.Elements(Tags.Range).Select(item => item);
+									var ranges = table.Elements(Tags.Range);
 									// Each table may have at most one range element.
 									if (ranges.ToList().Count > 1) {
 										PtCException ptcException = new PtCException();
@@ -361,7 +359,7 @@ namespace MiroRex
 						{
 							// rotate tag
 							int cntRotate = 0;
-							foreach (var rotate in element.Elements(Tags.Rotate).Select(item => item))
+							foreach (var rotate in element.Elements(Tags.Rotate))
 							{
 								cntRotate++;
 								// Only the first rNum rotate elements are considered, whether or
