@@ -112,8 +112,8 @@ namespace Pdf2XlsxConverter
             int nRun = PdfCell.getNumberOfRun();
             // The first and last runs are read without a count check, so a numeric cell needs at
             // least one run.
-            float cellL = PdfCell.getRun(0).getRect().getL();
-            float celR = PdfCell.getRun(nRun - 1).getRect().getR();
+            float textL = PdfCell.getRun(0).getRect().getL();
+            float textR = PdfCell.getRun(nRun - 1).getRect().getR();
 
             //フォントを変換しながら、大きさベースでインデントを計算
             //大きさベスで計算するとフォント変換後に微妙にずれてくる
@@ -169,23 +169,23 @@ namespace Pdf2XlsxConverter
                 //右寄せは整列方法がなくなるので、(セルの右端-データ最後の文字の右端)が、インデントの必要な場所になる
                 //左寄せは(データの最初の文字の左端-セルの左端)がインデント必要な場所
                 float cellRight = PdfCell.getRect().getR();
-                if (PdfCellStyle.getAlign().Equals("right") && celR < cellRight)
+                if (PdfCellStyle.getAlign().Equals("right") && textR < cellRight)
                 {
                     //パーセントには右インデントを入れない
                     if (IsRightIndent)
                     {
                         // Excel indent is in units of the cell font size. A 22pt gap at 11pt gives
                         // 2.
-                        Indent = (cellRight - celR) / FontSizeOfCell;
+                        Indent = (cellRight - textR) / FontSizeOfCell;
                     }
                     else
                     {
                         Indent = 0;
                     }
                 }
-                if (PdfCellStyle.getAlign().Equals("left") && cellL > CellStart)
+                if (PdfCellStyle.getAlign().Equals("left") && textL > CellStart)
                 {
-                    Indent = (cellL - CellStart) / FontSizeOfCell;
+                    Indent = (textL - CellStart) / FontSizeOfCell;
                 }
 
                 //最終HashCode
@@ -201,7 +201,6 @@ namespace Pdf2XlsxConverter
                     SetCellStyle();
                 }
 
-                Font fontOfCell = (Font)WorkbookPart.WorkbookStylesPart.Stylesheet.Fonts.ChildElements[0];
                 Double width;
                 Double left = PdfCell.getRect().getR();
                 Double right = PdfCell.getRun(nRun - 1).getRect().getR();
@@ -209,7 +208,7 @@ namespace Pdf2XlsxConverter
                 // The text width is widened by the empty margin on the right of the last run and
                 // on the left of the first run, so the column keeps the cell's padding.
                 width = left - right;
-                left = cellL - PdfCell.getRect().getL();
+                left = textL - PdfCell.getRect().getL();
                 width += left;
                 TextsWidth += width;
             }
@@ -221,11 +220,8 @@ namespace Pdf2XlsxConverter
                 numstr.Append(PdfCell.getRun(i).getCharacters());
             }
 
-            Boolean existBracket = new Boolean();
-            existBracket = false;
-            String xlnumstr;
-
-            xlnumstr = DeleateCommaPercent(numstr.ToString(), ref existBracket);
+            Boolean existBracket = false;
+            String xlnumstr = DeleateCommaPercent(numstr.ToString(), ref existBracket);
 
             if (".".Equals(xlnumstr))
             {
@@ -240,8 +236,7 @@ namespace Pdf2XlsxConverter
             // Parentheses in the text mark an accounting-style negative. "(1,200)" becomes -1200.
             if (existBracket)
             {
-                String absValue = xlnumstr;
-                xlnumstr = "-" + absValue;
+                xlnumstr = "-" + xlnumstr;
             }
 
             // A '%' anywhere in the format string stores the value divided by 100, so "12.5%" is
@@ -1120,8 +1115,8 @@ namespace Pdf2XlsxConverter
             UInt32 styleIndex = (UInt32)(count - 1);
             if (styleIndex > 0)
             {
-                Cell.StyleIndex = (UInt32)(styleIndex);
-                expansionCellFormat.Index = (UInt32)(styleIndex);
+                Cell.StyleIndex = styleIndex;
+                expansionCellFormat.Index = styleIndex;
             }
         }
 
