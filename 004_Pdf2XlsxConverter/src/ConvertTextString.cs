@@ -1,9 +1,7 @@
 using BraviNix;
 using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Office2019.Excel;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using System.ComponentModel.DataAnnotations;
 using Color = DocumentFormat.OpenXml.Spreadsheet.Color;
 
 namespace Pdf2XlsxConverter

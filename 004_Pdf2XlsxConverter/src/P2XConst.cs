@@ -1,5 +1,4 @@
 using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Office2019.Word;
 
 namespace Pdf2XlsxConverter
 {
