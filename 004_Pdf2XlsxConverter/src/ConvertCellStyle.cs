@@ -54,14 +54,12 @@ namespace Pdf2XlsxConverter
             // align value; vertical alignment is still taken from the source when present.
             if (IsAlignReset != true)
             {
-                DocumentFormat.OpenXml.Spreadsheet.HorizontalAlignmentValues horizontalAlignmentValue = ConvertAlign(PdfStyle.getAlign());
-                alignment.Horizontal = horizontalAlignmentValue;
+                alignment.Horizontal = ConvertAlign(PdfStyle.getAlign());
             }
             // An empty vertical align keeps the default Center set above.
             if (PdfStyle.getVerticalAlign() != "")
             {
-                DocumentFormat.OpenXml.Spreadsheet.VerticalAlignmentValues verticalAlignmentValue = ConvertVerticalAlign(PdfStyle.getVerticalAlign());
-                alignment.Vertical = verticalAlignmentValue;
+                alignment.Vertical = ConvertVerticalAlign(PdfStyle.getVerticalAlign());
             }
             // Vertically merged cells get wrapping so text can use the merged height.
             if (IsVerticalMerged == true)

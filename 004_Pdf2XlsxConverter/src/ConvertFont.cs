@@ -83,22 +83,14 @@ private int CreateXlsxFont()
     // treats a missing colour as black.
     if (PdfFont.Rgb != P2XConst.ColorBlack) {
         font.Color = new Color();
-        DocumentFormat.OpenXml.HexBinaryValue color;
-        color = new DocumentFormat.OpenXml.HexBinaryValue { Value = (string)PdfFont.Rgb };
-        font.Color.Rgb = color;
+        font.Color.Rgb = new HexBinaryValue { Value = (string)PdfFont.Rgb };
     }
     if (PdfFont.FontName.Length == 0) {
-        FontName fontName;
-        fontName = new FontName() { Val = P2XConst.DefaultJapaneseFont };
-        font.FontName = fontName;
+        font.FontName = new FontName() { Val = P2XConst.DefaultJapaneseFont };
     } else {
-        FontName fontName;
-        fontName = new FontName() { Val = PdfFont.FontName };
-        font.FontName = fontName;
+        font.FontName = new FontName() { Val = PdfFont.FontName };
     }
-    FontSize fontSize;
-    fontSize = new FontSize() { Val = AdjustFontSize(FontSize) };  // pdf サイズの調整
-    font.FontSize = fontSize;
+    font.FontSize = new FontSize() { Val = AdjustFontSize(FontSize) };  // pdf サイズの調整
     if (PdfFont.IsBold) {
         Bold bold = new Bold() { Val = PdfFont.IsBold };
         font.Bold = bold;
@@ -169,8 +161,8 @@ private int CreateXlsxFont()
 private int CreateXlsxFontWithSize()
 {
     if (FindXlsxFontWithSize() == -1) {
-        // Falls back to font id 1 when no font with the same attributes is found.
-        return 1;
+        // Falls back to the default font when no font with the same attributes is found.
+        return P2XConst.DefaultFontId;
     }
 
     // FindXlsxFontWithSize only confirms that some font matches FontId's attributes; the template

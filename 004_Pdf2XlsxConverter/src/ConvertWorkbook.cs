@@ -241,7 +241,7 @@ namespace Pdf2XlsxConverter
             var font1 = new Font() // FontId = 1
             {
                 FontFamilyNumbering = new FontFamilyNumbering() { Val = 2 }, // Don’t Care.
-                FontCharSet         = new FontCharSet() { Val = 128 },       // Don’t Care.
+                FontCharSet         = new FontCharSet() { Val = P2XConst.DefaultCharSet }, // Don’t Care.
                 FontName = new FontName() { Val = P2XConst.DefaultJapaneseFont },
                 FontSize = new FontSize() { Val = P2XConst.DefaultFontSize },
             };
