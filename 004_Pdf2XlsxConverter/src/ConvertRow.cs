@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Design;
 
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
@@ -73,14 +72,14 @@ namespace Pdf2XlsxConverter
           {
             // The reference is 1-based in both axes, e.g. start column 0, row 2, end column 2, row
             // 3 gives "A3:C4".
-            string reng = Tools.ColumnNo2Alphabet(ahpxcell.getStartColumn() + 1) + Convert.ToString(ahpxcell.getStartRow() + 1) + ":" +
+            string range = Tools.ColumnNo2Alphabet(ahpxcell.getStartColumn() + 1) + Convert.ToString(ahpxcell.getStartRow() + 1) + ":" +
               Tools.ColumnNo2Alphabet(ahpxcell.getEndColumn() + 1) + Convert.ToString(ahpxcell.getEndRow() + 1);
             // Only ranges that touch no earlier merge are written and recorded, so the sheet's
             // merged ranges never overlap; an overlapping span still gets its cells, just no
             // merge.
-            if (CheckCross(m, reng))
+            if (CheckCross(m, range))
             {
-              MergeCell mc = new MergeCell() { Reference = reng };
+              MergeCell mc = new MergeCell() { Reference = range };
               MergeCells.AppendChild(mc);
               PdfMergedCells.Add(m);
             }
@@ -94,11 +93,10 @@ namespace Pdf2XlsxConverter
         {
           // The cell's left x is the sheet's left margin plus the widths of all preceding columns,
           // counting no more than the table's column count.
-          double marginX = P2xSheet.GetMarginL(), w;
+          double marginX = P2xSheet.GetMarginL();
           for (int i = 0; i < columnId && i < P2xSheet.OriginalSheet.getTableColumnCount(); i++)
           {
-            w = P2xSheet.OriginalSheet.getColumn(i);
-            marginX += w;
+            marginX += P2xSheet.OriginalSheet.getColumn(i);
           }
           ConvertCell convertCell = new ConvertCell
           {
@@ -153,8 +151,7 @@ namespace Pdf2XlsxConverter
       // Blank-cell supplementing needs an upper row to compare against.
       if (UpperRow != null) SupplementCells();
 
-      double minHeight = height;
-      if (minHeight > Row.Height) Row.Height = Tools.AdjustHeightValue(minHeight);
+      if (height > Row.Height) Row.Height = Tools.AdjustHeightValue(height);
 
       // Returns the widest column count seen so far, including cells added by supplementing.
       return Math.Max(ColumnCount, Row.ChildElements.Count);
@@ -187,7 +184,7 @@ namespace Pdf2XlsxConverter
     /// This is an inclusive rectangle-overlap test against every recorded merge. On the first hit
     /// it logs the range and the index of the range it hits, then returns false.
     /// </summary>
-    private bool CheckCross(NorneVikCell norneVikcell, string reng)
+    private bool CheckCross(NorneVikCell norneVikcell, string range)
     {
       for (int i = 0; i < PdfMergedCells.Count; i++)
       {
@@ -195,7 +192,7 @@ namespace Pdf2XlsxConverter
         if (mc.StartColumn <= norneVikcell.EndColumn && mc.EndColumn >= norneVikcell.StartColumn &&
           mc.StartRow <= norneVikcell.EndRow && mc.EndRow >= norneVikcell.StartRow)
         {
-          Console.WriteLine("pdf2xlsx.info.mergecell.cross " + reng + ", index = " + Convert.ToString(i));
+          Console.WriteLine("pdf2xlsx.info.mergecell.cross " + range + ", index = " + Convert.ToString(i));
           return false;
         }
       }
