@@ -4,9 +4,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using P = Pdf2XlsxConverter;
-using Text = DocumentFormat.OpenXml.Drawing.Text;
 
 namespace Pdf2XlsxConverter
 {
@@ -27,7 +24,7 @@ namespace Pdf2XlsxConverter
         public Row Row { get; set; }
         public Row UpperRow { get; set; }
         public SharedStringTable SharedStringTable { get; set; }
-        public List<P.NorneVikCell> PdfMergedCells = new List<P.NorneVikCell>();
+        public List<NorneVikCell> PdfMergedCells = new List<NorneVikCell>();
         public MergeCells MergeCells { get; set; }
 
         public bool IsNotConvFontW { get; set; }
@@ -64,10 +61,6 @@ namespace Pdf2XlsxConverter
             for (int k = 0; k < P2xSheet.OriginalSheet.getNumberOfRow(); k++)
             {
                 var evsanoRow = P2xSheet.OriginalSheet.getRow(k);
-                if(evsanoRow.getNumberOfCell() != 0)
-                {
-                    evsanoRow.getCell(0).getStartRow();
-                }
                 Row = new Row() { RowIndex = (uint)(k + 1) };
                 Row.Spans = new ListValue<StringValue> { InnerText = "1:" + Convert.ToString(ColumnsCount) };
                 Row.CustomHeight = true;
@@ -183,8 +176,8 @@ namespace Pdf2XlsxConverter
             //ページ設定
             SheetProperties sheetProperties = new SheetProperties();
             // FitToPage makes Excel use the FitToWidth/FitToHeight values set later in PageSetup.
-            PageSetupProperties pageSetupProperties1 = new PageSetupProperties() { FitToPage = true };
-            sheetProperties.Append(pageSetupProperties1);
+            PageSetupProperties pageSetupProperties = new PageSetupProperties() { FitToPage = true };
+            sheetProperties.Append(pageSetupProperties);
             WorksheetPart.Worksheet.Append(sheetProperties);
 
             //SheetDimension
@@ -436,10 +429,10 @@ namespace Pdf2XlsxConverter
             for (int i = 0; i < columns.ChildElements.Count; i++)
             {
                 var column = (Column)columns.ChildElements[i];
-                // Column widths are in Excel character units. The factor 5.5 and the extra 1.14
-                // turn them into the same unit as the sheet size and margins. Changing either
-                // factor moves every computed scale.
-                contentsWidth += column.Width * 5.5;
+                // Column widths are in Excel character units. WidthUnit and the extra 1.14 turn
+                // them into the same unit as the sheet size and margins. Changing either factor
+                // moves every computed scale.
+                contentsWidth += column.Width * P2XConst.WidthUnit;
             }
             contentsWidth *= 1.14;
 
@@ -451,7 +444,7 @@ namespace Pdf2XlsxConverter
 
             PageSetup pageSetup = new PageSetup()
             {
-                Orientation = (pdfSheet.getHeight() < pdfSheet.getWidth()) ? OrientationValues.Landscape : OrientationValues.Portrait,
+                Orientation = isLandscape ? OrientationValues.Landscape : OrientationValues.Portrait,
                 PaperSize = paperSize,
                 Scale = CalcScale(xlsxWidth, xlsxHeight, contentsWidth),
                 FitToHeight = 1,
@@ -598,8 +591,8 @@ namespace Pdf2XlsxConverter
         private uint CalcScale(double paperWidth, double newHeight, double contentsWidth)
         {
             var pdfSheet = P2xSheet.OriginalSheet;
-            double docuementWidth = contentsWidth + P2xSheet.GetMarginL() + pdfSheet.getMargin().getR();
-            uint result = (uint)((paperWidth / docuementWidth) * 100);
+            double documentWidth = contentsWidth + P2xSheet.GetMarginL() + pdfSheet.getMargin().getR();
+            uint result = (uint)((paperWidth / documentWidth) * 100);
             
             return result < 100 ? result : 100;
         }
