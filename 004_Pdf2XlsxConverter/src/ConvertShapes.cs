@@ -22,7 +22,7 @@ namespace Pdf2XlsxConverter
         public GALBEVANWorkbook? PdfWorkbook { get; set; }
 
         /// <summary>
-        /// 現在処理中のAhpxSheetを返します。
+        /// 現在処理中のP2XSheetを返します。
         /// </summary>
         public P2XSheet? P2xSheet { get; set; }
 
@@ -145,7 +145,7 @@ namespace Pdf2XlsxConverter
                     return 0;
                 }
 
-                var href = PdfWorkbook.GetCatalogContentPath(content.getHref());
+                var imagePath = PdfWorkbook.GetCatalogContentPath(content.getHref());
                 try
                 {
                     if (WorksheetPart!.DrawingsPart == null)
@@ -164,8 +164,6 @@ namespace Pdf2XlsxConverter
                         ImagePart = WorksheetPart!.DrawingsPart!.AddImagePart(imageType);
                         WorksheetPart!.DrawingsPart!.CreateRelationshipToPart(ImagePart);
                     }
-                    var imagePath = href;
-
                     // FileMode.Open throws if the catalog path does not exist. The catch below
                     // logs the message and rethrows the same exception.
                     using (FileStream fileStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read))
@@ -196,10 +194,10 @@ namespace Pdf2XlsxConverter
                     };
 
                     var pdfRect = PdfShape.getRect();
-                    var left = (float)pdfRect.getL();
-                    var right = (float)pdfRect.getR();
-                    var top = (float)pdfRect.getT();
-                    var bottom = (float)pdfRect.getB();
+                    var left = pdfRect.getL();
+                    var right = pdfRect.getR();
+                    var top = pdfRect.getT();
+                    var bottom = pdfRect.getB();
 
                     var anchor = new GALBEVANAnchor
                     {
@@ -533,7 +531,7 @@ namespace Pdf2XlsxConverter
         /// </summary>
         private DSP.TextBody CreateTextBoxBody()
         {
-            var textBody1 = new DSP.TextBody();
+            var textBody = new DSP.TextBody();
             // Text is clipped in both directions, and the zero insets put it flush against the box
             // edges so the placement matches the PDF rectangle.
             var bodyProperties = new BodyProperties
@@ -549,10 +547,10 @@ namespace Pdf2XlsxConverter
                 TopInset = 0,
                 BottomInset = 0
             };
-            textBody1.Append(bodyProperties);
+            textBody.Append(bodyProperties);
 
             var listStyle = new ListStyle();
-            textBody1.Append(listStyle);
+            textBody.Append(listStyle);
 
             var paragraph = new A.Paragraph();
 
@@ -651,7 +649,7 @@ namespace Pdf2XlsxConverter
 
             // The end-of-paragraph properties always use the default size, whatever sizes the runs
             // have.
-            var endParagraphRunProperties2 = new A.EndParagraphRunProperties()
+            var endParagraphRunProperties = new A.EndParagraphRunProperties()
             {
                 Kumimoji = false,
                 Language = "ja-JP",
@@ -659,11 +657,11 @@ namespace Pdf2XlsxConverter
                 FontSize = Tools.TextboxFontSize(P2XConst.DefaultFontSize)
             };
 
-            paragraph.Append(endParagraphRunProperties2);
+            paragraph.Append(endParagraphRunProperties);
 
-            textBody1.Append(paragraph);
+            textBody.Append(paragraph);
 
-            return textBody1;
+            return textBody;
         }
     }
 }
