@@ -48,13 +48,8 @@ namespace Pdf2XlsxConverter
             IsItalic = ahfont.getItalic();
 
             EvsanoBorder ahborder = PdfRunStyle.getStroke();
-            bool tmpbol = false;
             // Any positive stroke width on the run is taken as a strike-out.
-            if (ahborder.getWidth() > 0.0)
-            {
-                tmpbol = true;
-            }
-            IsStrikeout = tmpbol;
+            IsStrikeout = ahborder.getWidth() > 0.0;
             string strvalue = PdfRunStyle.getBorderB().getType();
             // Only a bottom border type of "none" or empty means no underline; every other type
             // gives a single underline.

@@ -74,11 +74,11 @@ namespace Pdf2XlsxConverter
         /// Resolves a content href against the catalog's folder with the platform's separator; when
         /// the path has no parent the result begins with the separator.
         /// </summary>
-        public string GetCatalogContentPath(string herf)
+        public string GetCatalogContentPath(string href)
         {
             System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(this.XMLCatalogPath);
             string s = dir.Parent?.ToString();
-            return s + System.IO.Path.DirectorySeparatorChar + herf;
+            return s + System.IO.Path.DirectorySeparatorChar + href;
         }
 
         public EvsanoDocument GetDocument()
