@@ -624,8 +624,7 @@ namespace MiroRex
         /// </summary>
         public string GetProductName(int platform)
         {
-            string retName;
-            retName = Constants.ProductName;
+            string retName = Constants.ProductName;
 
             if (platform == 64)
             {
